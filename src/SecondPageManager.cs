@@ -23,7 +23,6 @@ using System.Xml.Serialization;
 using TexDrawLib;
 using UnityEngine;
 using UnityEngine.Events;
-using UnityEngine.Networking;
 using UnityEngine.UI;
 
 public class SecondPageManager : MonoBehaviour
@@ -762,14 +761,14 @@ public class SecondPageManager : MonoBehaviour
 		// Both undo menu entries start disabled. RevokeBtnDown and ReStoreDown enable and disable
 		// them, together with the toolbar buttons, as the stacks change.
 		editList_RevokeBtn = editList.transform.Find("Revoke").GetComponent<Button>();
-		ButtonManager.Instance().Setinteractable(editList_RevokeBtn, CanClick: false);
+		ButtonManager.Instance().Setinteractable(editList_RevokeBtn, interactable: false);
 		editList_RevokeBtn.onClick.AddListener(delegate
 		{
 			RevokeBtnDown();
 			lastList.SetActive(false);
 		});
 		editList_RestoreBtn = editList.transform.Find("Restore").GetComponent<Button>();
-		ButtonManager.Instance().Setinteractable(editList_RestoreBtn, CanClick: false);
+		ButtonManager.Instance().Setinteractable(editList_RestoreBtn, interactable: false);
 		editList_RestoreBtn.onClick.AddListener(delegate
 		{
 			ReStoreDown();
@@ -1111,7 +1110,7 @@ public class SecondPageManager : MonoBehaviour
 				ImageManager._instance.StopButOCR = false;
 				stopRecognizeBtn.interactable = true;
 			}
-			ButtonManager.Instance().SetInteractableOnDraw(CanClick: true);
+			ButtonManager.Instance().SetInteractableOnDraw(interactable: true);
 			ImageManager._instance.ImageToTextFinish = true;
 			toDraw = false;
 			Capture._instance.drawFlag = false;
@@ -1201,7 +1200,7 @@ public class SecondPageManager : MonoBehaviour
 		// OnClickProofreadingBtnDown reads the next time.
 		proofreadingCloseBtn.onClick.AddListener(delegate
 		{
-			ButtonManager.Instance().SetInteractableOnProofreadingOrSearchOrDelete(CanClick: true);
+			ButtonManager.Instance().SetInteractableOnProofreadingOrSearchOrDelete(interactable: true);
 			string text = ImageManager._instance.TextField.text.Replace("<color=red>", string.Empty);
 			ImageManager._instance.TextField.text = text.Replace("</color>", string.Empty);
 			proofreadingPanel.SetActive(false);
@@ -1275,7 +1274,7 @@ public class SecondPageManager : MonoBehaviour
 		FindAndReplacePanel_Close = FindAndReplacePanel.transform.Find("searchPanel/close").GetComponent<Button>();
 		FindAndReplacePanel_Close.onClick.AddListener(delegate
 		{
-			ButtonManager.Instance().SetInteractableOnProofreadingOrSearchOrDelete(CanClick: true);
+			ButtonManager.Instance().SetInteractableOnProofreadingOrSearchOrDelete(interactable: true);
 			FindAndReplacePanel.SetActive(false);
 			InputReplace.text = string.Empty;
 			InputFind.text = string.Empty;
@@ -1501,7 +1500,7 @@ public class SecondPageManager : MonoBehaviour
 		deleteCloseBtn.onClick.AddListener(delegate
 		{
 			UnityEngine.Debug.Log("关闭");
-			ButtonManager.Instance().SetInteractableOnProofreadingOrSearchOrDelete(CanClick: true);
+			ButtonManager.Instance().SetInteractableOnProofreadingOrSearchOrDelete(interactable: true);
 			deleteToast.SetActive(value: false);
 			itemToDelete.Clear();
 			foreach (Transform item4 in content.transform)
@@ -1737,8 +1736,8 @@ public class SecondPageManager : MonoBehaviour
 		ImageManager._instance.lastPageIndex = -1;
 		ImageManager._instance.nextPageIndex = -1;
 		lastStr = string.Empty;
-		ButtonManager.Instance().Setinteractable(editList_RestoreBtn, CanClick: false);
-		ButtonManager.Instance().Setinteractable(editList_RevokeBtn, CanClick: false);
+		ButtonManager.Instance().Setinteractable(editList_RestoreBtn, interactable: false);
+		ButtonManager.Instance().Setinteractable(editList_RevokeBtn, interactable: false);
 		RevokeBtn.interactable = false;
 		RestoreBtn.interactable = false;
 		ImageManager._instance.ImageToTextFinish = false;
@@ -1786,7 +1785,7 @@ public class SecondPageManager : MonoBehaviour
 			_instance.OCRProgressPanel.transform.Find("drawLoad").gameObject.SetActive(value: true);
 		}
 		FirstPageManager._instance.NotClickToOCR = true;
-		ButtonManager.Instance().SetinteractableInOCRProgress(CanClick: false);
+		ButtonManager.Instance().SetinteractableInOCRProgress(interactable: false);
 		// Selecting the item before ToOCR makes it the current page.
 		component.GetComponent<ClickImageDown>().OnClickImageDown(ChangeImage: true);
 		component.GetComponent<ClickImageDown>().ToOCR();
@@ -1886,13 +1885,13 @@ public class SecondPageManager : MonoBehaviour
 			stopRecognizeBtn.interactable = false;
 		}
 		LoadManager._instance.AddBuryingPoint("DrawingArea");
-		ButtonManager.Instance().SetInteractableOnDraw(CanClick: false);
+		ButtonManager.Instance().SetInteractableOnDraw(interactable: false);
 		toDraw = true;
 		ImageManager._instance.RevokeStack.Clear();
 		ImageManager._instance.ReStoreStack.Clear();
 		lastStr = string.Empty;
-		ButtonManager.Instance().Setinteractable(editList_RestoreBtn, CanClick: false);
-		ButtonManager.Instance().Setinteractable(editList_RevokeBtn, CanClick: false);
+		ButtonManager.Instance().Setinteractable(editList_RestoreBtn, interactable: false);
+		ButtonManager.Instance().Setinteractable(editList_RevokeBtn, interactable: false);
 		RevokeBtn.interactable = false;
 		RestoreBtn.interactable = false;
 		ImageManager._instance.ImageToTextFinish = false;
@@ -1918,7 +1917,7 @@ public class SecondPageManager : MonoBehaviour
 		List<string> picPosProofreading = content.Find(ImageManager._instance.selectImageItemIndex + "/Toggle").GetComponent<ClickImageDown>().picPosProofreading;
 		if (picPosProofreading.Count > 0)
 		{
-			ButtonManager.Instance().SetInteractableOnProofreadingOrSearchOrDelete(CanClick: false);
+			ButtonManager.Instance().SetInteractableOnProofreadingOrSearchOrDelete(interactable: false);
 			proofreadingIndex = 0;
 			proofreadingLastBtn.interactable = false;
 			proofreadingNextBtn.interactable = true;
@@ -2172,7 +2171,7 @@ public class SecondPageManager : MonoBehaviour
 	/// </summary>
 	private void SearchAndReplace()
 	{
-		ButtonManager.Instance().SetInteractableOnProofreadingOrSearchOrDelete(CanClick: false);
+		ButtonManager.Instance().SetInteractableOnProofreadingOrSearchOrDelete(interactable: false);
 		findNextIndex = 0;
 		Nextindex = 0;
 		FindAndReplacePanel.SetActive(value: true);
@@ -2185,7 +2184,7 @@ public class SecondPageManager : MonoBehaviour
 	/// </summary>
 	public void SureToDelete()
 	{
-		ButtonManager.Instance().SetInteractableOnProofreadingOrSearchOrDelete(CanClick: true);
+		ButtonManager.Instance().SetInteractableOnProofreadingOrSearchOrDelete(interactable: true);
 		deleteToast.SetActive(value: false);
 		for (int i = 0; i < itemToDelete.Count; i++)
 		{
@@ -2342,12 +2341,12 @@ public class SecondPageManager : MonoBehaviour
 				UnityEngine.Debug.Log(lastStr + "," + ImageManager._instance.RevokeStack.Count);
 			}
 			ImageManager._instance.TextField.text = lastStr;
-			ButtonManager.Instance().Setinteractable(_instance.editList_RestoreBtn, CanClick: true);
+			ButtonManager.Instance().Setinteractable(_instance.editList_RestoreBtn, interactable: true);
 			RestoreBtn.interactable = true;
 			// The undo buttons disable once the stack is empty.
 			if (ImageManager._instance.RevokeStack.Count <= 0)
 			{
-				ButtonManager.Instance().Setinteractable(_instance.editList_RevokeBtn, CanClick: false);
+				ButtonManager.Instance().Setinteractable(_instance.editList_RevokeBtn, interactable: false);
 				RevokeBtn.interactable = false;
 			}
 		}
@@ -2364,7 +2363,7 @@ public class SecondPageManager : MonoBehaviour
 		lastStr = string.Empty;
 		if (ImageManager._instance.ReStoreStack.Count > 0)
 		{
-			ButtonManager.Instance().Setinteractable(editList_RevokeBtn, CanClick: true);
+			ButtonManager.Instance().Setinteractable(editList_RevokeBtn, interactable: true);
 			RevokeBtn.interactable = true;
 			string text = ImageManager._instance.ReStoreStack.Pop();
 			ImageManager._instance.RevokeStack.Push(text);
@@ -2377,7 +2376,7 @@ public class SecondPageManager : MonoBehaviour
 			ImageManager._instance.TextField.text = text;
 			if (ImageManager._instance.ReStoreStack.Count <= 0)
 			{
-				ButtonManager.Instance().Setinteractable(_instance.editList_RestoreBtn, CanClick: false);
+				ButtonManager.Instance().Setinteractable(_instance.editList_RestoreBtn, interactable: false);
 				RestoreBtn.interactable = false;
 			}
 		}
@@ -3452,7 +3451,7 @@ public class SecondPageManager : MonoBehaviour
 	/// </summary>
 	public void ToolsState()
 	{
-		ButtonManager.Instance().Setinteractable(Tools_left, CanClick: false);
+		ButtonManager.Instance().Setinteractable(Tools_left, interactable: false);
 		OpenBtn.interactable = true;
 		deleteBtn.interactable = true;
 	}
@@ -3469,7 +3468,7 @@ public class SecondPageManager : MonoBehaviour
 		if (IsOpen)
 		{
 			UnityEngine.Debug.Log("???????????????????????????????????");
-			ButtonManager.Instance().SetInteractableOnProofreadingOrSearchOrDelete(CanClick: true);
+			ButtonManager.Instance().SetInteractableOnProofreadingOrSearchOrDelete(interactable: true);
 			if (ImageManager._instance.smallImage_Content.localScale.x <= 1.1f)
 			{
 				_instance.smaller.interactable = false;

@@ -55,8 +55,8 @@ public class UpdateManager : MonoBehaviour {
         _instance = this;
         runFile = System.Diagnostics.Process.GetCurrentProcess().MainModule.FileName;//获取当前文件的运行目录
         desktop = System.Environment.GetFolderPath(System.Environment.SpecialFolder.Desktop) + "\\";
-        runDirectory1 = runFile.Substring(0, runFile.LastIndexOf("\\"));
-        runDirectory = runDirectory1.Substring(0, runDirectory1.LastIndexOf("\\")); //打包后的文件路径
+        runDirectory1 = runFile.Substring(0, runFile.LastIndexOf(Path.DirectorySeparatorChar));
+        runDirectory = runDirectory1.Substring(0, runDirectory1.LastIndexOf(Path.DirectorySeparatorChar)); //打包后的文件路径
         CommonData.WriteIntoTxt(runDirectory);
         UIRoot = GameObject.FindGameObjectWithTag("UI").transform;
         NetWorkToast = UIRoot.Find("Panel/NetWorkToast").gameObject;
