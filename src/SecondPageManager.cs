@@ -779,10 +779,22 @@ public class SecondPageManager : MonoBehaviour
 		{
 			string text = ImageManager._instance.TextField.text.Substring(ImageManager._instance.TextField.selectionAnchorPosition, ImageManager._instance.TextField.caretPosition - ImageManager._instance.TextField.selectionAnchorPosition);
 			UnityEngine.Debug.Log(ImageManager._instance.TextField.selectionAnchorPosition);
+			GUIUtility.systemCopyBuffer = text;
+			ImageManager._instance.TextField.text = ImageManager._instance.TextField.text.Remove(ImageManager._instance.TextField.selectionAnchorPosition, text.Length);
 			lastList.SetActive(false);
 		});
 		editList_copyBtn = editList.transform.Find("copy").GetComponent<Button>();
+		editList_copyBtn.onClick.AddListener(delegate
+		{
+			GUIUtility.systemCopyBuffer = ImageManager._instance.TextField.text.Substring(ImageManager._instance.TextField.selectionAnchorPosition, ImageManager._instance.TextField.caretPosition - ImageManager._instance.TextField.selectionAnchorPosition);
+			lastList.SetActive(false);
+		});
 		editList_pasteBtn = editList.transform.Find("paste").GetComponent<Button>();
+		editList_pasteBtn.onClick.AddListener(delegate
+		{
+			ImageManager._instance.TextField.text = ImageManager._instance.TextField.text.Insert(ImageManager._instance.TextField.caretPosition, GUIUtility.systemCopyBuffer);
+			lastList.SetActive(false);
+		});
 		toolList = secondPage.transform.Find("List/ToolList").gameObject;
 		toolList.SetActive(false);
 		toolList_ReRecognizeBtn = toolList.transform.Find("ReRecognize").GetComponent<Button>();

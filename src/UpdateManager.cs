@@ -318,7 +318,7 @@ public class UpdateManager : MonoBehaviour {
             FirstPageManager._instance.selectFilePath.Clear();
             FirstPageManager._instance.loadNext = true;
             FirstPageManager._instance.CanIdentifyNext = true;
-            Debug.LogError("下一文件进行识别"+FirstPageManager._instance.CanIdentifyNext);
+            UnityEngine.Debug.LogError("下一文件进行识别"+FirstPageManager._instance.CanIdentifyNext);
         }
         NotNetWork = false;
         ImageManager._instance.MaskToast.SetActive(false);
