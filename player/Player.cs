@@ -130,7 +130,7 @@ public static class Player
             case "select":
                 InputField field = target.GetComponent<InputField>();
                 field.selectionAnchorPosition = int.Parse(rest[0]);
-                field.caretPosition = int.Parse(rest[1]);
+                field.selectionFocusPosition = int.Parse(rest[1]);
                 return null;
             case "hover":
                 Hover(target);
@@ -170,10 +170,6 @@ public static class Player
             if (ui.Find(text.Substring(0, end)) != null)
             {
                 return end;
-            }
-            if (end == 0)
-            {
-                break;
             }
         }
         return text.Length;

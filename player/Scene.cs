@@ -40,6 +40,8 @@ public static class Scene
             ui.GetComponent<RectTransform>().sizeDelta = new Vector2(1920f, 1080f);
             ui.Find("Panel/MainPage/Middle/Image").GetComponent<RectTransform>().sizeDelta = new Vector2(650f, 600f);
             ui.Find("Panel/MainPage/drawToast").GetComponent<RectTransform>().sizeDelta = new Vector2(1200f, 197f);
+            ui.Find("Panel/MainPage/Middle/LeftPanel/LeftPanel/PagePanel").GetComponent<UnityEngine.UI.Image>();
+            ui.Find("Panel/MainPage/Middle/LeftPanel/LeftPanel/Scroll View").GetComponent<UnityEngine.UI.ScrollRect>();
             Transform bounds = ui.Find("Panel/searchAndFormulaPanelToGetPos");
             bounds.Find("minX").localPosition = new Vector3(-600f, 0f, 0f);
             bounds.Find("maxX").localPosition = new Vector3(600f, 0f, 0f);
@@ -69,7 +71,7 @@ public static class Scene
                 Transform button = ui.Find(path);
                 if (button.name != "Screen" && button.name != "pic")
                 {
-                    button.Find("tip");
+                    button.Find("Image");
                 }
                 button.gameObject.AddComponent<OnHoverButton>().mouseTextures = cursors;
             }

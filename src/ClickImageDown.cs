@@ -85,11 +85,12 @@ public class ClickImageDown : MonoBehaviour
             }
             if (manager.SelectPicNum != -1)
             {
-                manager.lastPageIndex = manager.SelectPicNum;
-                if (!FirstPageManager._instance.NotClickToOCR)
+                // The last-page button stays as it is when it brought us here.
+                if (id != manager.lastPageIndex && !FirstPageManager._instance.NotClickToOCR)
                 {
                     page.lastPage.interactable = true;
                 }
+                manager.lastPageIndex = manager.SelectPicNum;
             }
         }
         manager.SelectPicNum = id;
@@ -174,7 +175,7 @@ public class ClickImageDown : MonoBehaviour
         if (www.error != null && string.IsNullOrEmpty(www.text))
         {
             CommonData.WriteIntoTxt("OCR: " + www.error);
-            FirstPageManager._instance.OCRFailed();
+            FirstPageManager._instance.OCRFailed(this);
             yield break;
         }
         JsonData answer = null;

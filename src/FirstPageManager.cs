@@ -167,8 +167,11 @@ public class FirstPageManager : MonoBehaviour
     /// </summary>
     internal void OCRFinished(ClickImageDown page)
     {
-        identifying = null;
-        if (ImageManager._instance.StopButOCR)
+        if (page == identifying)
+        {
+            identifying = null;
+        }
+        if (ImageManager._instance.StopButOCR && identifying == null)
         {
             EndStopButOCR();
             return;
@@ -186,12 +189,15 @@ public class FirstPageManager : MonoBehaviour
     /// <summary>
     /// The service could not be reached: the batch waits for the network toast's OK.
     /// </summary>
-    internal void OCRFailed()
+    internal void OCRFailed(ClickImageDown page)
     {
-        identifying = null;
+        if (page == identifying)
+        {
+            identifying = null;
+        }
         CanIdentifyNext = false;
         UpdateManager.NotNetWork = true;
-        if (ImageManager._instance.StopButOCR)
+        if (ImageManager._instance.StopButOCR && identifying == null)
         {
             EndStopButOCR();
             return;

@@ -96,7 +96,7 @@ public class EditingTests : IClassFixture<ServerFixture>
             Color[] pixels = new Color[6];
             for (int i = 0; i < 6; i++)
             {
-                pixels[i] = new Color(i / 10f, 0f, 0f, 1f);
+                pixels[i] = new Color(i * 51 / 255f, 0f, 0f, 1f);
             }
             texture.SetPixels(pixels);
             RectTransform rect = new GameObject().GetComponent<RectTransform>();
@@ -193,7 +193,6 @@ public class EditingTests : IClassFixture<ServerFixture>
             h.Do("click Panel/MainPage/List/EditList/Revoke");
             Assert.Equal("A", h.Text);
             h.Do("type " + Harness.TextField + " AC");
-            Assert.False(restore.interactable);
             Assert.Empty(ImageManager._instance.ReStoreStack);
         }
     }

@@ -102,6 +102,7 @@ public class RecognitionTests : IClassFixture<ServerFixture>
             File.Delete(gone);
             h.Do("click Panel/MainPage/Top/fileBtn");
             h.Do("hover Panel/MainPage/List/FileList/bg/Open");
+            h.Do("hover Panel/MainPage/List/FileList/histories_bg/recent.png");
             h.Do("click Panel/MainPage/List/FileList/histories_bg/recent.png");
             Assert.True(h.Until(() => !FirstPageManager._instance.NotClickToOCR));
             Assert.Equal(3, h.Find(Harness.Content).transform.childCount);
@@ -111,6 +112,7 @@ public class RecognitionTests : IClassFixture<ServerFixture>
 
             h.Do("click Panel/MainPage/Top/fileBtn");
             h.Do("hover Panel/MainPage/List/FileList/bg/Open");
+            h.Do("hover Panel/MainPage/List/FileList/histories_bg/gone.png");
             h.Do("click Panel/MainPage/List/FileList/histories_bg/gone.png");
             Assert.True(h.Active("Panel/successToast"));
             Assert.Equal("文件不存在！", h.Get<Text>("Panel/successToast/Text").text);
@@ -137,6 +139,7 @@ public class RecognitionTests : IClassFixture<ServerFixture>
             h.Do("click Panel/MainPage/Middle/Tools_left/Add");
             Assert.True(h.Until(() => h.Find(Harness.Content).transform.childCount == 3));
             h.Do("click Panel/MainPage/BottomPanel/Slider/stop");
+            h.Do("wait 3");
             h.Do("toggle " + Harness.Content + "/Item_1/Toggle on");
             h.Get<InputField>(Harness.TextField).text = "edited";
             int done = FirstPageManager._instance.hasIdentifyCount;

@@ -107,10 +107,10 @@ public class StartTests
             OnHoverButton rotate = h.Get<OnHoverButton>("Panel/MainPage/Middle/Tools_left/RotateLeft");
             Assert.Same(rotate.mouseTextures[0], Engine.CursorTexture);
             h.Do("hover Panel/MainPage/Middle/Tools_left/RotateLeft");
-            Assert.True(h.Active("Panel/MainPage/Middle/Tools_left/RotateLeft/tip"));
+            Assert.True(h.Active("Panel/MainPage/Middle/Tools_left/RotateLeft/Image"));
             Assert.Same(rotate.mouseTextures[1], Engine.CursorTexture);
             h.Do("leave Panel/MainPage/Middle/Tools_left/RotateLeft");
-            Assert.False(h.Active("Panel/MainPage/Middle/Tools_left/RotateLeft/tip"));
+            Assert.False(h.Active("Panel/MainPage/Middle/Tools_left/RotateLeft/Image"));
             Assert.Same(rotate.mouseTextures[0], Engine.CursorTexture);
 
             h.Do("hover Panel/MainPage/Tools/Screen");
@@ -127,6 +127,7 @@ public class StartTests
         using (Harness h = new Harness())
         {
             RectTransform panel = h.Get<RectTransform>("Panel/MainPage/search/searchPanel");
+            h.Do("click Panel/MainPage/Tools/Find");
             h.Do("drag Panel/MainPage/search/searchPanel 100 -50");
             Assert.Equal(new Vector2(100f, -50f), panel.anchoredPosition);
             h.Do("drag Panel/MainPage/search/searchPanel 5000 -5000");

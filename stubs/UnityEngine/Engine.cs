@@ -67,8 +67,9 @@ namespace UnityEngine
         {
             if (target == null) return "not found";
             if (!target.activeInHierarchy) return "inactive";
-            if (target.Get(needed) == null) return missing;
-            var sel = (Selectable)target.Get(typeof(Selectable));
+            var c = target.Get(needed);
+            if (c == null) return missing;
+            var sel = c as Selectable ?? (Selectable)target.Get(typeof(Selectable));
             return sel != null && !(sel.interactable && sel.enabled) ? "not interactable" : null;
         }
 

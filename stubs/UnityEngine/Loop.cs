@@ -350,8 +350,11 @@ namespace UnityEngine
                 if (!more)
                 {
                     c.stack.Pop();
-                    if (c.stack.Count == 0) c.done = true;
-                    continue;
+                    if (c.stack.Count > 0) continue;
+                    c.done = true;
+                    foreach (var waiter in coroutines.Where(x => x.wait == c).ToArray()) // a parent waiting on it goes on
+                        if (Alive(waiter)) Step(waiter);
+                    return;
                 }
                 if (top.Current is IEnumerator child) { c.stack.Push(child); continue; }
                 c.wait = top.Current;
