@@ -2934,8 +2934,8 @@ public class SecondPageManager : MonoBehaviour
 	}
 
 	/// <summary>
-	/// Builds one Word document from every record file in the PutOut folder, in the order GetFiles
-	/// returns them, loading each through WWW and yielding once per file. Each record splits at
+	/// Builds one Word document from every record file in the PutOut folder, in page order
+	/// (GetFiles keeps no order here), loading each through WWW and yielding once per file. Each record splits at
 	/// "textByte" into the layout list and the rest. The rest splits at "SubTexture" into the text,
 	/// whose lines become paragraphs, and picture records of row, width, height, length and Base64
 	/// data. Once every file is read, the save dialog picks the target file.
@@ -2947,6 +2947,7 @@ public class SecondPageManager : MonoBehaviour
 		NPOI.XWPF.UserModel.XWPFDocument doc = new NPOI.XWPF.UserModel.XWPFDocument();
 		DirectoryInfo folder = new DirectoryInfo(Application.persistentDataPath + "/PutOut");
 		FileInfo[] files = folder.GetFiles();
+		Array.Sort(files, (FileInfo a, FileInfo b) => (a.Name.Length != b.Name.Length) ? (a.Name.Length - b.Name.Length) : string.CompareOrdinal(a.Name, b.Name));
 		int i = 0;
 		while (i < files.Length)
 		{
