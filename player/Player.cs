@@ -236,7 +236,7 @@ public static class Player
             text.Append(" sprite=" + image.sprite.texture.width + "x" + image.sprite.texture.height);
         }
         RectTransform rect = target.GetComponent<RectTransform>();
-        text.Append(" scale=" + rect.localScale.x.ToString(CultureInfo.InvariantCulture));
+        text.Append(" scale=" + rect.localScale.x.ToString(CultureInfo.InvariantCulture) + " position=" + rect.anchoredPosition);
         Text label = target.GetComponent<Text>();
         if (label != null)
         {
