@@ -116,6 +116,7 @@ public static class Player
         switch (verb)
         {
             case "click":
+                Hover(target);
                 if (target.GetComponent<Button>() == null)
                 {
                     Engine.MouseDown(0);
@@ -144,6 +145,7 @@ public static class Player
                 Engine.Scroll(rest[0] == "up" ? 0.1f : -0.1f);
                 return null;
             case "rightclick":
+                Hover(target);
                 Engine.PointerTarget = target;
                 Engine.MouseDown(1);
                 return null;

@@ -102,7 +102,6 @@ public class RecognitionTests : IClassFixture<ServerFixture>
             File.Delete(gone);
             h.Do("click Panel/MainPage/Top/fileBtn");
             h.Do("hover Panel/MainPage/List/FileList/bg/Open");
-            h.Do("hover Panel/MainPage/List/FileList/histories_bg/recent.png");
             h.Do("click Panel/MainPage/List/FileList/histories_bg/recent.png");
             Assert.True(h.Until(() => !FirstPageManager._instance.NotClickToOCR));
             Assert.Equal(3, h.Find(Harness.Content).transform.childCount);
@@ -112,7 +111,6 @@ public class RecognitionTests : IClassFixture<ServerFixture>
 
             h.Do("click Panel/MainPage/Top/fileBtn");
             h.Do("hover Panel/MainPage/List/FileList/bg/Open");
-            h.Do("hover Panel/MainPage/List/FileList/histories_bg/gone.png");
             h.Do("click Panel/MainPage/List/FileList/histories_bg/gone.png");
             Assert.True(h.Active("Panel/successToast"));
             Assert.Equal("文件不存在！", h.Get<Text>("Panel/successToast/Text").text);

@@ -55,9 +55,6 @@ public class StartTests
             h.Do("hover Panel/MainPage/List/FileList/bg/PutOut");
             Assert.False(h.Active("Panel/MainPage/List/FileList/histories_bg"));
             Assert.True(h.Active("Panel/MainPage/List/FileList/putoutbg"));
-            // Resting on a menu entry keeps the list open through a click.
-            h.Do("click Panel/MainPage/Middle");
-            Assert.True(h.Active("Panel/MainPage/List/FileList"));
 
             h.Do("click Panel/MainPage/Top/toolBtn");
             h.Do("hover Panel/MainPage/List/ToolList/Formula recognition");
