@@ -2934,9 +2934,9 @@ public class SecondPageManager : MonoBehaviour
 	}
 
 	/// <summary>
-	/// Builds one Word document from every record file in the PutOut folder, in page order
-	/// (GetFiles keeps no order here), loading each through WWW and yielding once per file. Each record splits at
-	/// "textByte" into the layout list and the rest. The rest splits at "SubTexture" into the text,
+	/// Builds one Word document from every record file in the PutOut folder, in page order (the
+	/// files are sorted by name length, then name), loading each through WWW and yielding once per
+	/// file. Each record splits at "textByte" into the layout list and the rest. The rest splits at "SubTexture" into the text,
 	/// whose lines become paragraphs, and picture records of row, width, height, length and Base64
 	/// data. Once every file is read, the save dialog picks the target file.
 	/// </summary>

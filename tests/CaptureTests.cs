@@ -1,5 +1,3 @@
-using System;
-using System.IO;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
@@ -18,22 +16,6 @@ public class CaptureTests : IClassFixture<ServerFixture>
         this.server = server;
     }
 
-    static string Printed(Action action)
-    {
-        StringWriter output = new StringWriter();
-        TextWriter console = Console.Out;
-        Console.SetOut(output);
-        try
-        {
-            action();
-        }
-        finally
-        {
-            Console.SetOut(console);
-        }
-        return output.ToString();
-    }
-
     [Fact]
     public void TheFirstCaptureOfEitherKindPlaysTheTutorialWhoseCloseStartsADesktopCapture()
     {
@@ -47,7 +29,7 @@ public class CaptureTests : IClassFixture<ServerFixture>
             Image frame = h.Get<Image>(Tutorial + "/bg/Image");
             Sprite first = frame.sprite;
             Assert.True(h.Until(() => frame.sprite != first, 2));
-            string printed = Printed(() => h.Do("click " + Tutorial + "/bg/sure"));
+            string printed = Harness.Printed(() => h.Do("click " + Tutorial + "/bg/sure"));
             Assert.False(h.Active(Tutorial));
             Assert.True(InterceptKeys.GetQuickKeyDown);
             Assert.Contains("hidden", printed);
@@ -73,7 +55,7 @@ public class CaptureTests : IClassFixture<ServerFixture>
             Assert.True(InterceptKeys.GetQuickKeyDown);
             Assert.True(h.Active("Panel/CapturePanel/CapturePanel"));
             Assert.True(SecondPageManager._instance.CaptureTure);
-            string printed = Printed(() =>
+            string printed = Harness.Printed(() =>
             {
                 h.Do("click Panel/MainPage/Top/toolBtn");
                 h.Do("click Panel/MainPage/List/ToolList/Screenshot recognition");
@@ -92,13 +74,13 @@ public class CaptureTests : IClassFixture<ServerFixture>
             PlayerPrefs.SetInt("hasTutorial", 1);
             h.Do("click Panel/MainPage/Top/toolBtn");
             h.Do("hover Panel/MainPage/List/ToolList/Formula recognition");
-            string printed = Printed(() => h.Do("click Panel/MainPage/List/ToolList/formulabg/desktopBtn"));
+            string printed = Harness.Printed(() => h.Do("click Panel/MainPage/List/ToolList/formulabg/desktopBtn"));
             Assert.Contains("hidden", printed);
             Assert.True(h.Active("Panel/CapturePanel"));
             Assert.False(h.Active("Panel/CapturePanel/CapturePanel"));
 
             InterceptKeys.GetQuickKeyDown = false;
-            printed = Printed(() => h.Do("click Panel/MainPage/Tools/minimize"));
+            printed = Harness.Printed(() => h.Do("click Panel/MainPage/Tools/minimize"));
             Assert.Contains("hidden", printed);
             Assert.True(InterceptKeys.GetQuickKeyDown);
             Assert.True(h.Until(() => server.Printed.Contains("point: Screenshot recognition"), 10));

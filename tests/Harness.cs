@@ -108,6 +108,25 @@ public class Harness : IDisposable
         Directory.Delete(Data, true);
     }
 
+    /// <summary>
+    /// What the action prints on standard output.
+    /// </summary>
+    public static string Printed(Action action)
+    {
+        StringWriter output = new StringWriter();
+        TextWriter console = Console.Out;
+        Console.SetOut(output);
+        try
+        {
+            action();
+        }
+        finally
+        {
+            Console.SetOut(console);
+        }
+        return output.ToString();
+    }
+
     public static string Root
     {
         get

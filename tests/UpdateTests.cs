@@ -126,10 +126,7 @@ public class UpdateTests : IClassFixture<ServerFixture>
     [Fact]
     public void HelpAndFeedbackOpenTheirPages()
     {
-        StringWriter output = new StringWriter();
-        TextWriter console = Console.Out;
-        Console.SetOut(output);
-        try
+        string output = Harness.Printed(() =>
         {
             using (Harness h = new Harness(server.Url))
             {
@@ -138,12 +135,8 @@ public class UpdateTests : IClassFixture<ServerFixture>
                 h.Do("click Panel/MainPage/Top/helpBtn");
                 h.Do("click Panel/MainPage/List/HelpList/FeedBack");
             }
-        }
-        finally
-        {
-            Console.SetOut(console);
-        }
-        Assert.Contains("OpenURL: " + CommonData.HelpUrl, output.ToString());
-        Assert.Contains("OpenURL: " + CommonData.FeedbackUrl, output.ToString());
+        });
+        Assert.Contains("OpenURL: " + CommonData.HelpUrl, output);
+        Assert.Contains("OpenURL: " + CommonData.FeedbackUrl, output);
     }
 }

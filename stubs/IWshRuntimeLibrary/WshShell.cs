@@ -18,7 +18,6 @@ namespace IWshRuntimeLibrary
 
     public interface IWshShortcut
     {
-        string FullName { get; }
         string TargetPath { get; set; }
         string WorkingDirectory { get; set; }
         string Description { get; set; }

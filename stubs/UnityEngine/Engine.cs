@@ -91,12 +91,11 @@ namespace UnityEngine
             { "down", (c, d) => (c as IPointerDownHandler)?.OnPointerDown(d) },
             { "up", (c, d) => (c as IPointerUpHandler)?.OnPointerUp(d) },
             { "click", (c, d) => (c as IPointerClickHandler)?.OnPointerClick(d) },
-            { "begindrag", (c, d) => (c as IBeginDragHandler)?.OnBeginDrag(d) },
             { "drag", (c, d) => (c as IDragHandler)?.OnDrag(d) },
             { "enddrag", (c, d) => (c as IEndDragHandler)?.OnEndDrag(d) },
         };
 
-        /// <summary>Sends a pointer event ("enter", "exit", "down", "up", "click", "begindrag", "drag", "enddrag")
+        /// <summary>Sends a pointer event ("enter", "exit", "down", "up", "click", "drag", "enddrag")
         /// to every active, enabled component on the target that handles it.</summary>
         public static void Pointer(GameObject target, string kind, Vector2 position)
         {

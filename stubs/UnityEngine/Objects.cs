@@ -14,7 +14,6 @@ namespace UnityEngine
         string m_name = "";
 
         public virtual string name { get => m_name; set => m_name = value; }
-        public int GetInstanceID() => id;
 
         static bool Dead(Object o) => (object)o == null || o.destroyed;
         /// <summary>False for null and for a destroyed object, as in Unity.</summary>
@@ -23,14 +22,10 @@ namespace UnityEngine
         public static bool operator !=(Object a, Object b) => !(a == b);
         public override bool Equals(object other) => ReferenceEquals(this, other) || (other == null && destroyed);
         public override int GetHashCode() => id;
-        public override string ToString() => name + " (" + GetType().FullName + ")";
 
         /// <summary>Queues the object for destruction at the end of the frame (after t seconds).</summary>
         public static void Destroy(Object obj, float t = 0f) => Engine.QueueDestroy(obj, t);
 
-        public static T Instantiate<T>(T original) where T : Object => (T)Engine.Clone(original, null, false, default, default);
-        public static T Instantiate<T>(T original, Transform parent) where T : Object =>
-            (T)Engine.Clone(original, parent, false, default, default);
         public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation, Transform parent) where T : Object =>
             (T)Engine.Clone(original, parent, true, position, rotation);
 
@@ -97,7 +92,6 @@ namespace UnityEngine
         /// <summary>Unity's lookup; while AUTO-CREATE is on, a missing engine component is added.</summary>
         public Component GetComponent(Type type) => Get(type) ?? (Engine.AutoCreate > 0 ? Engine.AutoAdd(this, type) : null);
         public T GetComponent<T>() => (T)(object)GetComponent(typeof(T));
-        public T[] GetComponents<T>() => Collect<T>(false, false, true);
         public T GetComponentInChildren<T>() => GetComponentInChildren<T>(false);
         public T GetComponentInChildren<T>(bool includeInactive)
         {
@@ -176,12 +170,8 @@ namespace UnityEngine
         public GameObject gameObject { get; internal set; }
         public Transform transform => gameObject.transform;
         public override string name { get => gameObject.name; set => gameObject.name = value; }
-        public string tag { get => gameObject.tag; set => gameObject.tag = value; }
-        public Component GetComponent(Type type) => gameObject.GetComponent(type);
         public T GetComponent<T>() => gameObject.GetComponent<T>();
-        public T[] GetComponents<T>() => gameObject.GetComponents<T>();
         public T GetComponentInChildren<T>() => gameObject.GetComponentInChildren<T>();
-        public T GetComponentInChildren<T>(bool includeInactive) => gameObject.GetComponentInChildren<T>(includeInactive);
         public T[] GetComponentsInChildren<T>(bool includeInactive = false) => gameObject.GetComponentsInChildren<T>(includeInactive);
 
         /// <summary>Called on a copy made by Instantiate once its fields are set.</summary>
@@ -210,7 +200,6 @@ namespace UnityEngine
         public Coroutine StartCoroutine(IEnumerator routine) => Engine.StartCoroutine(this, routine);
         /// <summary>Stops the running coroutine that was started with this same enumerator, if any.</summary>
         public void StopCoroutine(IEnumerator routine) => Engine.StopCoroutines(this, c => ReferenceEquals(c.root, routine));
-        public void StopCoroutine(Coroutine routine) => Engine.StopCoroutines(this, c => c == routine);
         public void StopAllCoroutines() => Engine.StopCoroutines(this, c => true);
         /// <summary>Calls the named method (any visibility, no arguments) after time seconds.</summary>
         public void Invoke(string methodName, float time) => Engine.Invoke(this, methodName, time);
@@ -223,7 +212,6 @@ namespace UnityEngine
         internal Transform() { }
 
         public Transform parent { get => m_parent; set => SetParent(value, true); }
-        public void SetParent(Transform p) => SetParent(p, true);
         public void SetParent(Transform p, bool worldPositionStays)
         {
             if (p == m_parent || destroyed) return;
@@ -251,7 +239,6 @@ namespace UnityEngine
         }
 
         public void SetAsFirstSibling() => SetSiblingIndex(0);
-        public void SetAsLastSibling() => SetSiblingIndex(int.MaxValue);
         public void SetSiblingIndex(int index)
         {
             var s = Siblings;
@@ -286,7 +273,6 @@ namespace UnityEngine
         public Vector3 anchoredPosition3D { get => m_pos; set => m_pos = value; }
         public Vector2 sizeDelta { get => m_sizeDelta; set => m_sizeDelta = value; }
         public Vector2 anchorMin { get => m_anchorMin; set => m_anchorMin = value; }
-        public Vector2 anchorMax { get => m_anchorMax; set => m_anchorMax = value; }
         public Vector2 pivot { get => m_pivot; set => m_pivot = value; }
 
         Rect ParentRect => m_parent is RectTransform p ? p.rect : default;
@@ -383,5 +369,4 @@ namespace UnityEngine
     }
 
     [AttributeUsage(AttributeTargets.Field)] public sealed class HideInInspector : Attribute { }
-    [AttributeUsage(AttributeTargets.Field)] public sealed class SerializeField : Attribute { }
 }

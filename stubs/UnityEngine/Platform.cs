@@ -25,9 +25,6 @@ namespace UnityEngine
                 return dir;
             }
         }
-        /// <summary>The folder the program runs from.</summary>
-        public static string dataPath => AppDomain.CurrentDomain.BaseDirectory.TrimEnd('/', '\\');
-        public static bool isPlaying => true;
         public static void Quit() => Engine.QuitRequested = true;
         /// <summary>No browser here: prints the address.</summary>
         public static void OpenURL(string url) => Console.WriteLine("OpenURL: " + url);
@@ -79,23 +76,10 @@ namespace UnityEngine
         static string Get(string key, char type) => Prefs.TryGetValue(key, out var v) && v.type == type ? v.value : null;
 
         public static void SetInt(string key, int value) => Set(key, 'i', value.ToString(CultureInfo.InvariantCulture));
-        public static void SetFloat(string key, float value) => Set(key, 'f', value.ToString("R", CultureInfo.InvariantCulture));
         public static void SetString(string key, string value) => Set(key, 's', value ?? "");
         public static int GetInt(string key, int defaultValue = 0) =>
             Get(key, 'i') is string s ? int.Parse(s, CultureInfo.InvariantCulture) : defaultValue;
-        public static float GetFloat(string key, float defaultValue = 0f) =>
-            Get(key, 'f') is string s ? float.Parse(s, CultureInfo.InvariantCulture) : defaultValue;
         public static string GetString(string key, string defaultValue = "") => Get(key, 's') ?? defaultValue;
-        public static bool HasKey(string key) => Prefs.ContainsKey(key);
-        public static void DeleteKey(string key)
-        {
-            if (Prefs.Remove(key)) Save();
-        }
-        public static void DeleteAll()
-        {
-            Prefs.Clear();
-            Save();
-        }
         public static void Save()
         {
             var lines = Prefs.Select(p => Escape(p.Key) + "\t" + p.Value.type + "\t" + Escape(p.Value.value)).ToArray();
@@ -108,7 +92,6 @@ namespace UnityEngine
     {
         static string Text(object message) => message == null ? "Null" : message.ToString();
         public static void Log(object message) => Console.Error.WriteLine(Text(message));
-        public static void LogWarning(object message) => Console.Error.WriteLine("Warning: " + Text(message));
         public static void LogError(object message) => Console.Error.WriteLine("Error: " + Text(message));
         public static void LogException(Exception exception) => Console.Error.WriteLine("Exception: " + exception);
     }
@@ -120,7 +103,7 @@ namespace UnityEngine
 
     /// <summary>GET (or POST of the bytes) over HTTP on a background thread, or the bytes of a local file
     /// (a plain path or a file:// address). error is null on success.</summary>
-    public class WWW : CustomYieldInstruction, IDisposable
+    public class WWW : CustomYieldInstruction
     {
         volatile bool done;
         volatile float m_progress;
@@ -146,7 +129,6 @@ namespace UnityEngine
         public byte[] bytes { get; private set; } = new byte[0];
         public string text => Encoding.UTF8.GetString(bytes);
         public override bool keepWaiting => !done;
-        public void Dispose() { }
 
         public static string EscapeURL(string s) => WebUtility.UrlEncode(s);
 

@@ -4,13 +4,10 @@ using System;
 using System.Drawing;
 using System.Drawing.Imaging;
 using System.IO;
-using System.Linq;
 using System.Runtime.InteropServices;
 
 namespace UnityEngine
 {
-    public enum TextureFormat { RGB24 = 3, RGBA32 = 4, ARGB32 = 5 }
-
     public class Texture : Object
     {
         public virtual int width => 0;
@@ -29,7 +26,6 @@ namespace UnityEngine
             h = height;
             px = new byte[w * h * 4];
         }
-        public Texture2D(int width, int height, TextureFormat textureFormat, bool mipChain) : this(width, height) { }
 
         public override int width => w;
         public override int height => h;
@@ -79,13 +75,6 @@ namespace UnityEngine
         }
 
         public byte[] EncodeToPNG() => Encode(ImageFormat.Png, null);
-        public byte[] EncodeToJPG(int quality = 75)
-        {
-            var codec = ImageCodecInfo.GetImageEncoders().First(c => c.FormatID == ImageFormat.Jpeg.Guid);
-            var args = new EncoderParameters(1);
-            args.Param[0] = new EncoderParameter(System.Drawing.Imaging.Encoder.Quality, (long)quality);
-            return Encode(codec, args);
-        }
 
         byte[] Encode(object format, EncoderParameters args)
         {
@@ -148,10 +137,6 @@ namespace UnityEngine
         /// <summary>Coordinates outside are clamped to the edge.</summary>
         public Color GetPixel(int x, int y) =>
             w == 0 || h == 0 ? Color.clear : At((Mathf.Clamp(y, 0, h - 1) * w + Mathf.Clamp(x, 0, w - 1)) * 4);
-        public void SetPixel(int x, int y, Color color)
-        {
-            if (x >= 0 && y >= 0 && x < w && y < h) Put((y * w + x) * 4, color);
-        }
         /// <summary>Nothing to upload here.</summary>
         public void Apply() { }
     }

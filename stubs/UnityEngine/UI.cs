@@ -27,7 +27,6 @@ namespace UnityEngine.UI
     {
         public class ToggleEvent : UnityEvent<bool> { }
         public ToggleEvent onValueChanged { get; set; } = new ToggleEvent();
-        public Graphic graphic { get; set; }
         bool m_on;
         ToggleGroup m_group;
 
@@ -92,20 +91,17 @@ namespace UnityEngine.UI
     public class Text : MaskableGraphic
     {
         public string text { get; set; } = "";
-        public int fontSize { get; set; } = 14;
     }
 
     public class Image : MaskableGraphic
     {
         public Sprite sprite { get; set; }
-        public bool preserveAspect { get; set; }
     }
 
     public class InputField : Selectable
     {
         public class OnChangeEvent : UnityEvent<string> { }
         public OnChangeEvent onValueChanged { get; set; } = new OnChangeEvent();
-        public bool readOnly { get; set; }
         string m_text = "";
         int m_anchor, m_focus;
 
@@ -134,8 +130,6 @@ namespace UnityEngine.UI
         public class SliderEvent : UnityEvent<float> { }
         public SliderEvent onValueChanged { get; set; } = new SliderEvent();
         float m_min, m_max = 1, m_value;
-        public float minValue { get => m_min; set { m_min = value; this.value = m_value; } }
-        public float maxValue { get => m_max; set { m_max = value; this.value = m_value; } }
         /// <summary>Kept within minValue..maxValue; fires onValueChanged on a change.</summary>
         public float value
         {
@@ -154,7 +148,7 @@ namespace UnityEngine.UI
     {
         public class ScrollEvent : UnityEvent<float> { }
         public ScrollEvent onValueChanged { get; set; } = new ScrollEvent();
-        float m_value, m_size = 0.2f;
+        float m_value;
         /// <summary>Kept within 0..1; fires onValueChanged on a change.</summary>
         public float value
         {
@@ -167,13 +161,11 @@ namespace UnityEngine.UI
                 onValueChanged.Invoke(value);
             }
         }
-        public float size { get => m_size; set => m_size = Mathf.Clamp01(value); }
     }
 
     public class ScrollRect : MonoBehaviour
     {
         public bool horizontal { get; set; } = true;
         public bool vertical { get; set; } = true;
-        public RectTransform content { get; set; }
     }
 }
