@@ -45,7 +45,7 @@ public class UpdateTests : IClassFixture<ServerFixture>
                 h.Do("click Panel/MainPage/List/HelpList/Update");
                 Assert.True(h.Until(() => h.Active("Panel/ReStartToast"), 30));
                 Assert.Equal(3, File.ReadAllBytes(Path.Combine(install, folder, folder + ".exe")).Length);
-                Assert.False(File.Exists(Path.Combine(install, "HMScannerDOWNLODE.zip")));
+                Assert.Empty(Directory.GetFiles(install, "*.zip"));
                 Assert.Contains(folder + ".exe", File.ReadAllText(Path.Combine(h.Data, "Desktop", Product + ".lnk")));
                 Assert.Equal("1.0.1", PlayerPrefs.GetString("nowVersion"));
                 h.Do("click Panel/ReStartToast/ReStartToast/cancel");
