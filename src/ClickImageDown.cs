@@ -1,6 +1,7 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using System.Text;
 using LitJson;
 using UnityEngine;
 using UnityEngine.UI;
@@ -236,6 +237,7 @@ public class ClickImageDown : MonoBehaviour
         result.textures = textures.ToArray();
         ImageManager._instance.OCRIdentifyEditDic[id] = result;
         FileManager.Instance().WriteOCRDataToFile(id, result);
+        FileManager.Instance().WriteOCRDataToFile(id, Record(result));
         mark.SetActive(false);
         if (ImageManager._instance.SelectPicNum == id)
         {
@@ -243,5 +245,20 @@ public class ClickImageDown : MonoBehaviour
         }
         ImageManager._instance.ImageToTextFinish = true;
         FirstPageManager._instance.OCRFinished(this);
+    }
+
+    /// <summary>
+    /// The export record in the form SaveFile writes: the layout list, "textByte", the text, then
+    /// for each picture "SubTexture" and its row index, width, height, byte length and Base64 PNG.
+    /// </summary>
+    private static byte[] Record(Result result)
+    {
+        StringBuilder record = new StringBuilder(result.imageDetail + "textByte" + result.text);
+        for (int i = 0; i < result.textures.Length; i++)
+        {
+            byte[] png = result.textures[i].EncodeToPNG();
+            record.Append("SubTexture" + result.PicRealIndex[i] + "," + result.textures[i].width + "," + result.textures[i].height + "," + png.Length + "," + Convert.ToBase64String(png));
+        }
+        return Encoding.Default.GetBytes(record.ToString());
     }
 }

@@ -3128,11 +3128,10 @@ public class SecondPageManager : MonoBehaviour
 							}
 						}
 					}
-					else if (array4.Length == 1)
+					else if (array[1].StartsWith("SubTexture"))
 					{
-						// With no picture records and a single piece, that piece is read as one
-						// picture record. This is the page with a picture and no text, where the
-						// split leaves only the record without its marker.
+						// A page with a picture and no text: the text after "textByte" is one
+						// picture record, and the split leaves it without its marker.
 						UnityEngine.Debug.Log("有1张图片没文字");
 						string[] array9 = array4[0].Split(',');
 						byte[] buffer2 = Convert.FromBase64String(array9[4]);

@@ -7,7 +7,7 @@ using UnityEngine;
 using Xunit;
 
 /// <summary>
-/// Save and the Word export: the page record and JSON, export of every saved page and of the
+/// Save and the Word export: the page record and JSON, export of every recognized page and of the
 /// current one, the overwrite prompt and a cancelled dialog, read back from the documents.
 /// </summary>
 public class ExportTests : IClassFixture<ServerFixture>
@@ -76,12 +76,11 @@ public class ExportTests : IClassFixture<ServerFixture>
     }
 
     [Fact]
-    public void ExportAllWritesEverySavedPageInOrderAndOverwritesOnlyAfterOk()
+    public void ExportAllWritesEveryRecognizedPageInOrderWithoutASaveAndOverwritesOnlyAfterOk()
     {
         using (Harness h = new Harness(server.Url))
         {
-            h.Recognize(Harness.Page(h.Data, "one.png", Lines, true), Harness.Page(h.Data, "two.png", new[] { "Second page first", "Second page last" }, false));
-            h.Do("key LeftControl S");
+            h.Recognize(Harness.Page(h.Data, "one.png", Lines, true), Harness.Page(h.Data, "two.png", new[] { "Second page only" }, false));
             h.Do("toggle " + Harness.Content + "/Item_2/Toggle on");
             string target = Path.Combine(h.Data, "all.docx");
             h.Answer(target);
@@ -90,7 +89,7 @@ public class ExportTests : IClassFixture<ServerFixture>
             h.Do("click Panel/MainPage/List/FileList/putoutbg/all");
             Assert.True(h.Until(() => File.Exists(target), 10));
             XWPFDocument document = Open(target);
-            Assert.Equal(Lines.Concat(new[] { "Second page first", "Second page last" }).ToArray(), Texts(document));
+            Assert.Equal(Lines.Concat(new[] { "Second page only" }).ToArray(), Texts(document));
             XWPFParagraph picture = document.Paragraphs.Single(p => p.Runs.Any(r => r.GetEmbeddedPictures().Count > 0));
             Assert.Equal(ParagraphAlignment.CENTER, picture.Alignment);
             Assert.Equal(3, document.Paragraphs.IndexOf(picture));
@@ -106,7 +105,7 @@ public class ExportTests : IClassFixture<ServerFixture>
             h.Do("click Panel/MainPage/Tools/PutOut");
             h.Do("click Panel/MainPage/List/putoutList/all");
             Assert.True(h.Until(() => File.ReadAllBytes(target).Length > 3, 10));
-            Assert.Equal(5, Texts(Open(target)).Length);
+            Assert.Equal(4, Texts(Open(target)).Length);
             h.Answer(string.Empty);
             h.Do("click Panel/MainPage/Tools/PutOut");
             h.Do("click Panel/MainPage/List/putoutList/all");

@@ -1,4 +1,5 @@
 using System.IO;
+using System.Text;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
@@ -52,6 +53,7 @@ public class RecognitionTests : IClassFixture<ServerFixture>
             Assert.Equal(1, ImageManager._instance.subPicCount);
             Assert.Equal(1, ImageManager._instance.PicRealIndex[0]);
             Assert.True(File.Exists(h.Data + "/Item2/Item2.json"));
+            Assert.StartsWith("Character,Pictures,textByte" + h.Text + "SubTexture1,", Encoding.Default.GetString(File.ReadAllBytes(h.Data + "/PutOut/Item2.txt")));
 
             h.Answer(one);
             h.Do("click Panel/MainPage/Middle/Tools_left/Add");
