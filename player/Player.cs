@@ -89,6 +89,9 @@ public static class Player
             case "wait":
                 Wait(double.Parse(args[0], CultureInfo.InvariantCulture));
                 return null;
+            case "answer":
+                DllScript.Answers.Enqueue(line.Length > 6 ? line.Substring(7) : string.Empty);
+                return null;
             case "key":
                 Engine.Press(args.Select(k => (KeyCode)Enum.Parse(typeof(KeyCode), k, true)).ToArray());
                 return null;

@@ -250,9 +250,10 @@ public class FirstPageManager : MonoBehaviour
             toIdentifyCount = 0;
             page.sliderValuePage.text = "1/1";
         }
-        foreach (string file in files)
+        // Several files come as their folder, then each file's name.
+        for (int i = files.Length > 1 ? 1 : 0; i < files.Length; i++)
         {
-            string path = file.Replace('\\', '/');
+            string path = (files.Length > 1 ? files[0].TrimEnd('\\') + "\\" + files[i] : files[i]).Replace('\\', '/');
             selectFilePath.Enqueue(path);
             CountManager._instance.AddHistoryList(path);
         }

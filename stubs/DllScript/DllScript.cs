@@ -1,18 +1,27 @@
 /*
  * Stand-in for the program's Windows calls (comdlg32 and user32): Windows and its dialogs can't
- * run here. A file dialog prints its title and reads the answer from standard input, one line, as
- * a user types a name into it ("a.png|b.png" for several files; an empty line cancels), and
- * writes the paths in Windows form, with backslashes, into the file buffer of the OpenFileName it
- * was handed, separated by NULs, as the Windows dialog does. MessageBox prints its caption and
- * text and reads one line: 1 is OK, anything else Cancel. The window calls only report.
+ * run here. A file dialog prints its title and reads the answer, one line, as a user types a name
+ * into it ("a.png|b.png" for several files of one folder; an empty line cancels), and writes it
+ * in Windows form, with backslashes, into the file buffer of the OpenFileName it was handed, as
+ * the Windows dialog does: one file's full path, or for several the folder and then each file's
+ * name, each ended by a NUL. MessageBox prints its caption and text and reads one line: 1 is OK,
+ * anything else Cancel. An answer handed ahead of time (Answers, the player's answer command) is
+ * read before standard input. The window calls only report.
  * Compiled into the program's assembly, since OpenFileName is the program's own type.
  */
 using System;
+using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using System.Runtime.InteropServices;
 
 public class DllScript
 {
+    /// <summary>
+    /// Answers for the next dialogs and message boxes, read before standard input.
+    /// </summary>
+    public static readonly Queue<string> Answers = new Queue<string>();
+
     public static IntPtr GetForegroundWindow()
     {
         return new IntPtr(1);
@@ -31,7 +40,7 @@ public class DllScript
     public static int MessageBox(IntPtr hWnd, string text, string caption, int type)
     {
         Console.WriteLine("[" + caption + "] " + text + " (1 = OK)");
-        string answer = Console.In.ReadLine();
+        string answer = ReadAnswer();
         return answer != null && answer.Trim() == "1" ? 1 : 2;
     }
 
@@ -49,17 +58,17 @@ public class DllScript
     private static unsafe bool FileDialog(OpenFileName ofn)
     {
         Console.WriteLine("[" + ofn.title + "] file name:");
-        string answer = Console.In.ReadLine();
+        string answer = ReadAnswer();
         if (string.IsNullOrEmpty(answer) || answer.Trim() == string.Empty)
         {
             return false;
         }
-        string[] names = answer.Split('|');
-        for (int i = 0; i < names.Length; i++)
+        string[] names = answer.Split('|').Select(name => Path.GetFullPath(name.Trim())).ToArray();
+        if (names.Length > 1)
         {
-            names[i] = Path.GetFullPath(names[i].Trim()).Replace('/', '\\');
+            names = new[] { Path.GetDirectoryName(names[0]) }.Concat(names.Select(Path.GetFileName)).ToArray();
         }
-        string value = string.Join("\0", names) + "\0\0";
+        string value = string.Join("\0", names).Replace('/', '\\') + "\0\0";
         fixed (char* buffer = ofn.file)
         {
             int length = Math.Min(value.Length, ofn.file.Length);
@@ -69,5 +78,16 @@ public class DllScript
             }
         }
         return true;
+    }
+
+    private static string ReadAnswer()
+    {
+        if (Answers.Count == 0)
+        {
+            return Console.In.ReadLine();
+        }
+        string answer = Answers.Dequeue();
+        Console.WriteLine(answer);
+        return answer;
     }
 }
