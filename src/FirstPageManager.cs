@@ -251,9 +251,10 @@ public class FirstPageManager : MonoBehaviour
             page.sliderValuePage.text = "1/1";
         }
         // Several files come as their folder, then each file's name.
-        for (int i = files.Length > 1 ? 1 : 0; i < files.Length; i++)
+        string folder = files.Length > 1 ? files[0].TrimEnd('\\') + "\\" : string.Empty;
+        for (int i = folder.Length > 0 ? 1 : 0; i < files.Length; i++)
         {
-            string path = (files.Length > 1 ? files[0].TrimEnd('\\') + "\\" + files[i] : files[i]).Replace('\\', '/');
+            string path = (folder + files[i]).Replace('\\', '/');
             selectFilePath.Enqueue(path);
             CountManager._instance.AddHistoryList(path);
         }
