@@ -26,7 +26,7 @@ public sealed class ButtonManager
     {
         if (_instance == null)
         {
-            return new ButtonManager();
+            _instance = new ButtonManager();
         }
         return _instance;
     }

@@ -1185,6 +1185,11 @@ public class SecondPageManager : MonoBehaviour
 		// restarts at the first chunk, and the tags are stripped before splitting.
 		lineInput.onValueChanged.AddListener(delegate
 		{
+			int count;
+			if (!int.TryParse(lineInput.text, out count))
+			{
+				return;
+			}
 			if (int.Parse(lineInput.text) > 3)
 			{
 				lineInput.text = 3 + string.Empty;
@@ -1304,7 +1309,7 @@ public class SecondPageManager : MonoBehaviour
 			findAll = true;
 			string text = InputFind.text;
 			string text2 = ImageManager._instance.TextField.text;
-			if (text2.Contains(text))
+			if (text != string.Empty && text2.Contains(text))
 			{
 				text2 = text2.Replace("<color=red>", string.Empty);
 				text2 = text2.Replace("</color>", string.Empty);
@@ -1328,7 +1333,7 @@ public class SecondPageManager : MonoBehaviour
 			findAll = false;
 			string text = InputFind.text;
 			string text2 = ImageManager._instance.TextField.text;
-			if (!text2.Contains(text))
+			if (text == string.Empty || !text2.Contains(text))
 			{
 				FindFinishToastText.text = "未找到指定文本";
 				ShowToast(FindFinishToast);
@@ -1371,7 +1376,7 @@ public class SecondPageManager : MonoBehaviour
 				string text3 = ImageManager._instance.TextField.text;
 				text3 = text3.Replace("<color=red>", string.Empty);
 				text3 = text3.Replace("</color>", string.Empty);
-				string text4 = text3.Replace(text, InputReplace.text);
+				string text4 = (text == string.Empty) ? text3 : text3.Replace(text, InputReplace.text);
 				ImageManager._instance.TextField.text = text4;
 			}
 			else
@@ -2099,16 +2104,17 @@ public class SecondPageManager : MonoBehaviour
 			UnityEngine.Debug.Log("原文本：" + text);
 			string[] separator3 = new string[1]
 			{
-				"contentsWithLine[index]"
+				array4[index]
 			};
-			string[] array6 = text.Split(separator3, StringSplitOptions.RemoveEmptyEntries);
+			string[] array6 = text.Split(separator3, StringSplitOptions.None);
 			for (int num13 = 0; num13 < array6.Length; num13++)
 			{
 				UnityEngine.Debug.Log(array6[num13]);
 			}
-			// The number of pieces minus one selects which occurrence of the chunk GetIndex
+			// The text up to this chunk splits around each occurrence of it, so the number of
+			// pieces minus two counts the earlier occurrences and selects which one GetIndex
 			// locates in the text.
-			num11 = array6.Length - 1;
+			num11 = array6.Length - 2;
 			UnityEngine.Debug.Log("相同文本个数:" + num11);
 			string text2 = ImageManager._instance.TextField.text;
 			// For multi-line chunks, runs of blank lines are collapsed so the text matches the
@@ -2797,7 +2803,7 @@ public class SecondPageManager : MonoBehaviour
 				string text2 = string.Empty;
 				for (int j = 0; j < ImageManager._instance.subPicCount; j++)
 				{
-					text2 = text2 + "SubTexture" + ImageManager._instance.PicRealIndex[j] + "," + picTexture[j].width + "," + picTexture[j].height + "," + SubPicToSort[j].Length + "," + Convert.ToBase64String(SubPicToSort[j]);
+					text2 = text2 + "SubTexture" + picRealIndex_Y[j] + "," + picTexture[j].width + "," + picTexture[j].height + "," + SubPicToSort[j].Length + "," + Convert.ToBase64String(SubPicToSort[j]);
 				}
 				byte[] bytes2 = Encoding.Default.GetBytes(text2);
 				array = new byte[bytes.Length + bytes2.Length];
@@ -2960,7 +2966,8 @@ public class SecondPageManager : MonoBehaviour
 				{
 					"textByte"
 				}, StringSplitOptions.RemoveEmptyEntries);
-				if (array.Length > 0)
+				// A record with nothing after "textByte", a page whose text was cleared, adds nothing.
+				if (array.Length > 1)
 				{
 					List<string> list = new List<string>();
 					Dictionary<int, byte[]> dictionary = new Dictionary<int, byte[]>();
@@ -3349,7 +3356,7 @@ public class SecondPageManager : MonoBehaviour
 							break;
 						}
 						num4++;
-						if (ImageManager._instance.PicRealIndex[num4 - 1] == ImageManager._instance.PicRealIndex[num4])
+						if (picRealIndex_Y[num4 - 1] == picRealIndex_Y[num4])
 						{
 							if (picTexture[num4].width * 5000 > 4930000)
 							{

@@ -82,6 +82,7 @@ public class ExportTests : IClassFixture<ServerFixture>
         {
             h.Recognize(Harness.Page(h.Data, "one.png", Lines, true), Harness.Page(h.Data, "two.png", new[] { "Second page only" }, false));
             h.Do("toggle " + Harness.Content + "/Item_2/Toggle on");
+            File.WriteAllText(h.Data + "/PutOut/Item3.txt", "Character,textByte");
             string target = Path.Combine(h.Data, "all.docx");
             h.Answer(target);
             h.Do("click Panel/MainPage/Top/fileBtn");
@@ -131,6 +132,37 @@ public class ExportTests : IClassFixture<ServerFixture>
             XWPFPicture picture = Open(target).Paragraphs.SelectMany(p => p.Runs).SelectMany(r => r.GetEmbeddedPictures()).Single();
             Assert.Equal(4930000, picture.GetCTPicture().spPr.xfrm.ext.cx);
             Assert.Equal(500000, picture.GetCTPicture().spPr.xfrm.ext.cy);
+        }
+    }
+
+    [Fact]
+    public void PicturesSortedLeftToRightKeepTheirOwnRowsInTheRecordAndTheSingleExport()
+    {
+        using (Harness h = new Harness(server.Url))
+        {
+            h.Recognize(Harness.Page(h.Data, "page.png", Lines, false));
+            ClickImageDown page = h.Find(Harness.Content + "/Item_1/Toggle").GetComponent<ClickImageDown>();
+            // A 40 by 20 picture at the right of row 1, then 30 by 30 and 35 by 25 ones on row 2:
+            // sorted by their left edges they run 30, 35, 40.
+            page.result = new Result
+            {
+                text = string.Join("\n", Lines),
+                imageDetail = "Character,Pictures,Character,Pictures,Pictures,Character,",
+                PicRealIndex = new[] { 1, 2, 2 },
+                PicRealPos_X = new[] { 700, 80, 600 },
+                textures = new[] { new Texture2D(40, 20), new Texture2D(30, 30), new Texture2D(35, 25) }
+            };
+            page.OnClickImageDown(true);
+            h.Do("key LeftControl S");
+            string record = Encoding.Default.GetString(File.ReadAllBytes(h.Data + "/PutOut/Item1.txt"));
+            string[] pictures = record.Split(new[] { "SubTexture" }, StringSplitOptions.None).Skip(1).Select(p => string.Join(",", p.Split(',').Take(3))).ToArray();
+            Assert.Equal(new[] { "2,30,30", "2,35,25", "1,40,20" }, pictures);
+            string target = Path.Combine(h.Data, "sorted.docx");
+            h.Answer(target);
+            h.Do("click Panel/MainPage/Tools/PutOut");
+            h.Do("click Panel/MainPage/List/putoutList/single");
+            int[] runs = Open(target).Paragraphs.Select(p => p.Runs.Sum(r => r.GetEmbeddedPictures().Count)).Where(n => n > 0).ToArray();
+            Assert.Equal(new[] { 1, 1, 1 }, runs);
         }
     }
 
