@@ -286,7 +286,7 @@ public class FirstPageManager : MonoBehaviour
         }
         JsonData answer = JsonMapper.ToObject(www.text);
         string version = (string)answer["version"];
-        if (int.Parse(version.Replace(".", string.Empty)) > int.Parse(CommonData.Version.Replace(".", string.Empty)))
+        if (new System.Version(version) > new System.Version(CommonData.Version))
         {
             UpdateManager.nowVersion = version;
             StartCoroutine(UpdateManager._instance.UpdateVersion((string)answer["url"]));

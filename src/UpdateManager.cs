@@ -98,7 +98,7 @@ public class UpdateManager : MonoBehaviour {
 
         CommonData.WriteIntoTxt("old:" + oldversion + ",now:" + nowVersion + ",," + int.Parse(oldversion.Replace(".", string.Empty)));
 
-        if (oldversion != nowVersion && int.Parse(oldversion.Replace(".", string.Empty)) < int.Parse(nowVersion.Replace(".", string.Empty)))
+        if (oldversion != nowVersion && new System.Version(oldversion) < new System.Version(nowVersion))
         {
             if (Directory.Exists(runDirectory + "/" + "海马扫描" + oldversion))
             {
@@ -136,6 +136,8 @@ public class UpdateManager : MonoBehaviour {
             {
 
                 CommonData.WriteIntoTxt("下载失败" + www.error);
+                updateSlider.SetActive(false);
+                NotNetWork = true;
             }
         }
     }
@@ -153,6 +155,8 @@ public class UpdateManager : MonoBehaviour {
         catch (Exception ex)
         {
             CommonData.WriteIntoTxt(ex.ToString());
+            updateSlider.SetActive(false);
+            return;
         }
 
         connectThread = new Thread(SocketReceive);

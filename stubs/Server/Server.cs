@@ -166,14 +166,14 @@ namespace Server
                 foreach (string file in Directory.GetFiles(updates, "*.zip"))
                 {
                     string version = Path.GetFileNameWithoutExtension(file);
-                    if (!Regex.IsMatch(version, @"^\d+(\.\d+)*$")) continue;
+                    if (!Regex.IsMatch(version, @"^\d+(\.\d+){1,3}$")) continue;
                     int[] parts = version.Split('.').Select(int.Parse).ToArray();
                     if (bestParts == null || Compare(parts, bestParts) > 0) { best = version; bestParts = parts; }
                 }
             }
             SendJson(ctx, 200, new JsonData
             {
-                ["version"] = best ?? "0",
+                ["version"] = best ?? "0.0",
                 ["url"] = best == null ? "" : BaseUrl(ctx) + "update/" + best + ".zip",
             });
         }
