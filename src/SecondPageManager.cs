@@ -898,8 +898,8 @@ public class SecondPageManager : MonoBehaviour
 			// count in the first half and (page + 1) / count in the second half: with 10 pages,
 			// page 3 gives 0.2 and page 8 gives 0.9.
 			pageInputField.text = Mathf.Clamp(int.Parse(pageInputField.text) - 1, 1, content.childCount).ToString();
-			float num = _instance.content.childCount;
-			_instance.ImageItemBar.value = ((float)int.Parse(pageInputField.text) < num / 2f) ? ((float)(int.Parse(pageInputField.text) - 1) / num) : ((float)(int.Parse(pageInputField.text) + 1) / num);
+			float pageCount = _instance.content.childCount;
+			_instance.ImageItemBar.value = (int.Parse(pageInputField.text) < pageCount / 2f) ? ((int.Parse(pageInputField.text) - 1) / pageCount) : ((int.Parse(pageInputField.text) + 1) / pageCount);
 		});
 		pageInputField = UIRoot.transform.Find("Panel/MainPage/Middle/LeftPanel/LeftPanel/PagePanel/pagePanel/InputField").GetComponent<InputField>();
 		// Set before the listener is attached, so this initial value selects nothing.
@@ -917,8 +917,8 @@ public class SecondPageManager : MonoBehaviour
 				// Selection goes by sibling position in content, not by item name, so after
 				// deletions page n is simply the n-th remaining thumbnail.
 				content.GetChild(int.Parse(pageInputField.text) - 1).Find("Toggle").GetComponent<Toggle>().isOn = true;
-				float num2 = _instance.content.childCount;
-				_instance.ImageItemBar.value = ((float)int.Parse(pageInputField.text) < num2 / 2f) ? ((float)(int.Parse(pageInputField.text) - 1) / num2) : ((float)(int.Parse(pageInputField.text) + 1) / num2);
+				float pageCount = _instance.content.childCount;
+				_instance.ImageItemBar.value = (int.Parse(pageInputField.text) < pageCount / 2f) ? ((int.Parse(pageInputField.text) - 1) / pageCount) : ((int.Parse(pageInputField.text) + 1) / pageCount);
 			}
 		});
 		rightArrow = secondPage.transform.Find("Middle/LeftPanel/LeftPanel/PagePanel/pagePanel/RightBtn").GetComponent<Button>();
@@ -927,8 +927,8 @@ public class SecondPageManager : MonoBehaviour
 			// Same as the left arrow, one page forward; the clamp keeps the last page from
 			// overflowing.
 			pageInputField.text = Mathf.Clamp(int.Parse(pageInputField.text) + 1, 1, content.childCount).ToString();
-			float num3 = _instance.content.childCount;
-			_instance.ImageItemBar.value = ((float)int.Parse(pageInputField.text) < num3 / 2f) ? ((float)(int.Parse(pageInputField.text) - 1) / num3) : ((float)(int.Parse(pageInputField.text) + 1) / num3);
+			float pageCount = _instance.content.childCount;
+			_instance.ImageItemBar.value = (int.Parse(pageInputField.text) < pageCount / 2f) ? ((int.Parse(pageInputField.text) - 1) / pageCount) : ((int.Parse(pageInputField.text) + 1) / pageCount);
 		});
 		addBtn = secondPage.transform.Find("Middle/Tools_left/Add").GetComponent<Button>();
 		MiddleAdd = secondPage.transform.Find("Middle/SmallPanel/Add").GetComponent<Button>();
@@ -1240,16 +1240,16 @@ public class SecondPageManager : MonoBehaviour
 			ImageManager._instance.TextField.text = text.Replace("</color>", string.Empty);
 			proofreadingIndex--;
 			proofreadingNextBtn.interactable = true;
-			List<string> picPosProofreading2 = content.Find(ImageManager._instance.selectImageItemIndex + "/Toggle").GetComponent<ClickImageDown>().picPosProofreading;
-			char[] separator2 = new char[1]
+			List<string> picPosProofreading = content.Find(ImageManager._instance.selectImageItemIndex + "/Toggle").GetComponent<ClickImageDown>().picPosProofreading;
+			char[] separator = new char[1]
 			{
 				'\n'
 			};
-			string[] array = ImageManager._instance.TextField.text.Split(separator2, StringSplitOptions.RemoveEmptyEntries);
-			UnityEngine.Debug.Log(array.Length);
-			if (proofreadingIndex < Mathf.CeilToInt((float)picPosProofreading2.Count / (float)line))
+			string[] contents = ImageManager._instance.TextField.text.Split(separator, StringSplitOptions.RemoveEmptyEntries);
+			UnityEngine.Debug.Log(contents.Length);
+			if (proofreadingIndex < Mathf.CeilToInt((float)picPosProofreading.Count / (float)line))
 			{
-				OnProofreading(ImageManager._instance.smallImage.sprite, picPosProofreading2, array, proofreadingIndex, line);
+				OnProofreading(ImageManager._instance.smallImage.sprite, picPosProofreading, contents, proofreadingIndex, line);
 			}
 			if (proofreadingIndex - 1 < 0)
 			{
@@ -1265,17 +1265,17 @@ public class SecondPageManager : MonoBehaviour
 			ImageManager._instance.TextField.text = text.Replace("</color>", string.Empty);
 			proofreadingIndex++;
 			proofreadingLastBtn.interactable = true;
-			List<string> picPosProofreading3 = content.Find(ImageManager._instance.selectImageItemIndex + "/Toggle").GetComponent<ClickImageDown>().picPosProofreading;
-			char[] separator3 = new char[1]
+			List<string> picPosProofreading = content.Find(ImageManager._instance.selectImageItemIndex + "/Toggle").GetComponent<ClickImageDown>().picPosProofreading;
+			char[] separator = new char[1]
 			{
 				'\n'
 			};
-			string[] contents = ImageManager._instance.TextField.text.Split(separator3, StringSplitOptions.RemoveEmptyEntries);
-			if (proofreadingIndex < Mathf.CeilToInt((float)picPosProofreading3.Count / (float)line))
+			string[] contents = ImageManager._instance.TextField.text.Split(separator, StringSplitOptions.RemoveEmptyEntries);
+			if (proofreadingIndex < Mathf.CeilToInt((float)picPosProofreading.Count / (float)line))
 			{
-				OnProofreading(ImageManager._instance.smallImage.sprite, picPosProofreading3, contents, proofreadingIndex, line);
+				OnProofreading(ImageManager._instance.smallImage.sprite, picPosProofreading, contents, proofreadingIndex, line);
 			}
-			if (proofreadingIndex + 1 >= Mathf.CeilToInt((float)picPosProofreading3.Count / (float)line))
+			if (proofreadingIndex + 1 >= Mathf.CeilToInt((float)picPosProofreading.Count / (float)line))
 			{
 				proofreadingNextBtn.interactable = false;
 			}
@@ -1307,14 +1307,14 @@ public class SecondPageManager : MonoBehaviour
 		FindAndReplacePanel_FindAll.onClick.AddListener(delegate
 		{
 			findAll = true;
-			string text = InputFind.text;
-			string text2 = ImageManager._instance.TextField.text;
-			if (text != string.Empty && text2.Contains(text))
+			string findText = InputFind.text;
+			string fieldText = ImageManager._instance.TextField.text;
+			if (findText != string.Empty && fieldText.Contains(findText))
 			{
-				text2 = text2.Replace("<color=red>", string.Empty);
-				text2 = text2.Replace("</color>", string.Empty);
-				text2 = text2.Replace(text, "<color=red>" + text + "</color>");
-				ImageManager._instance.TextField.text = text2;
+				fieldText = fieldText.Replace("<color=red>", string.Empty);
+				fieldText = fieldText.Replace("</color>", string.Empty);
+				fieldText = fieldText.Replace(findText, "<color=red>" + findText + "</color>");
+				ImageManager._instance.TextField.text = fieldText;
 			}
 			else
 			{
@@ -1331,20 +1331,20 @@ public class SecondPageManager : MonoBehaviour
 		FindAndReplacePanel_FindNext.onClick.AddListener(delegate
 		{
 			findAll = false;
-			string text = InputFind.text;
-			string text2 = ImageManager._instance.TextField.text;
-			if (text == string.Empty || !text2.Contains(text))
+			string findText = InputFind.text;
+			string fieldText = ImageManager._instance.TextField.text;
+			if (findText == string.Empty || !fieldText.Contains(findText))
 			{
 				FindFinishToastText.text = "未找到指定文本";
 				ShowToast(FindFinishToast);
 			}
 			else
 			{
-				text2 = text2.Replace("<color=red>", string.Empty);
-				text2 = text2.Replace("</color>", string.Empty);
-				int num = (text2.Length - text2.Replace(text, string.Empty).Length) / text.Length;
-				UnityEngine.Debug.Log("一共有:" + num);
-				if (findNextIndex >= num)
+				fieldText = fieldText.Replace("<color=red>", string.Empty);
+				fieldText = fieldText.Replace("</color>", string.Empty);
+				int count = (fieldText.Length - fieldText.Replace(findText, string.Empty).Length) / findText.Length;
+				UnityEngine.Debug.Log("一共有:" + count);
+				if (findNextIndex >= count)
 				{
 					UnityEngine.Debug.Log("查找结束");
 					FindFinishToastText.text = "已完成对文本的查找";
@@ -1353,11 +1353,11 @@ public class SecondPageManager : MonoBehaviour
 				}
 				else
 				{
-					Nextindex = GetIndex(text2, text, findNextIndex);
+					Nextindex = GetIndex(fieldText, findText, findNextIndex);
 					UnityEngine.Debug.Log("第" + findNextIndex + "个所查找的元素索引：" + Nextindex);
-					text2 = text2.Remove(Nextindex, text.Length);
-					text2 = text2.Insert(Nextindex, "<color=red>" + text + "</color>");
-					ImageManager._instance.TextField.text = text2;
+					fieldText = fieldText.Remove(Nextindex, findText.Length);
+					fieldText = fieldText.Insert(Nextindex, "<color=red>" + findText + "</color>");
+					ImageManager._instance.TextField.text = fieldText;
 					findNextIndex++;
 				}
 			}
@@ -1372,22 +1372,22 @@ public class SecondPageManager : MonoBehaviour
 		{
 			if (findAll)
 			{
-				string text = InputFind.text;
-				string text3 = ImageManager._instance.TextField.text;
-				text3 = text3.Replace("<color=red>", string.Empty);
-				text3 = text3.Replace("</color>", string.Empty);
-				string text4 = (text == string.Empty) ? text3 : text3.Replace(text, InputReplace.text);
-				ImageManager._instance.TextField.text = text4;
+				string findText = InputFind.text;
+				string fieldText = ImageManager._instance.TextField.text;
+				fieldText = fieldText.Replace("<color=red>", string.Empty);
+				fieldText = fieldText.Replace("</color>", string.Empty);
+				string replaced = (findText == string.Empty) ? fieldText : fieldText.Replace(findText, InputReplace.text);
+				ImageManager._instance.TextField.text = replaced;
 			}
 			else
 			{
-				string text5 = ImageManager._instance.TextField.text;
+				string fieldText = ImageManager._instance.TextField.text;
 				// Without a highlight there is no match positioned to replace, so nothing happens.
-				if (text5.Contains("<color=red>"))
+				if (fieldText.Contains("<color=red>"))
 				{
-					text5 = text5.Remove(Nextindex, ("<color=red>" + InputFind.text + "</color>").Length);
-					text5 = text5.Insert(Nextindex, InputReplace.text);
-					ImageManager._instance.TextField.text = text5;
+					fieldText = fieldText.Remove(Nextindex, ("<color=red>" + InputFind.text + "</color>").Length);
+					fieldText = fieldText.Insert(Nextindex, InputReplace.text);
+					ImageManager._instance.TextField.text = fieldText;
 					if (!InputReplace.text.Contains(InputFind.text))
 					{
 						findNextIndex--;
@@ -1479,21 +1479,21 @@ public class SecondPageManager : MonoBehaviour
 		// group. It then swaps this button for the deselect button.
 		delect_allSelect.onClick.AddListener(delegate
 		{
-			foreach (Transform item2 in content)
+			foreach (Transform item in content)
 			{
-				item2.Find("Toggle").GetComponent<Toggle>().isOn = true;
+				item.Find("Toggle").GetComponent<Toggle>().isOn = true;
 			}
 			delect_allSelect.gameObject.SetActive(false);
 			Deselect.gameObject.SetActive(true);
 		});
 		Deselect.onClick.AddListener(delegate
 		{
-			foreach (Transform item3 in content.transform)
+			foreach (Transform item in content.transform)
 			{
-				Toggle component2 = item3.Find("Toggle").GetComponent<Toggle>();
-				if (component2.isOn)
+				Toggle toggle = item.Find("Toggle").GetComponent<Toggle>();
+				if (toggle.isOn)
 				{
-					item3.Find("Toggle").GetComponent<Toggle>().isOn = false;
+					item.Find("Toggle").GetComponent<Toggle>().isOn = false;
 				}
 			}
 			delect_allSelect.gameObject.SetActive(true);
@@ -1520,16 +1520,16 @@ public class SecondPageManager : MonoBehaviour
 			ButtonManager.Instance().SetInteractableOnProofreadingOrSearchOrDelete(interactable: true);
 			deleteToast.SetActive(value: false);
 			itemToDelete.Clear();
-			foreach (Transform item4 in content.transform)
+			foreach (Transform item in content.transform)
 			{
-				Toggle component3 = item4.Find("Toggle").GetComponent<Toggle>();
-				if (component3.isOn)
+				Toggle toggle = item.Find("Toggle").GetComponent<Toggle>();
+				if (toggle.isOn)
 				{
-					component3.isOn = false;
+					toggle.isOn = false;
 				}
-				component3.group = content.GetComponent<ToggleGroup>();
-				item4.Find("Toggle/delete_select").gameObject.SetActive(value: false);
-				item4.Find("Toggle/delete_bg").gameObject.SetActive(value: false);
+				toggle.group = content.GetComponent<ToggleGroup>();
+				item.Find("Toggle/delete_select").gameObject.SetActive(value: false);
+				item.Find("Toggle/delete_bg").gameObject.SetActive(value: false);
 			}
 			ToDelete = false;
 			if (ImageManager._instance.selectImageItemIndex != string.Empty)
@@ -1568,8 +1568,8 @@ public class SecondPageManager : MonoBehaviour
 			PreviewLeft_Image.sprite = ImageManager._instance.smallImage.sprite;
 			PreviewLeft_Image.GetComponent<RectTransform>().sizeDelta = new Vector2(Mathf.Clamp(ImageManager._instance.smallImage.GetComponent<RectTransform>().sizeDelta.x, 0f, 815f), Mathf.Clamp(ImageManager._instance.smallImage.GetComponent<RectTransform>().sizeDelta.y, 0f, 1154f));
 			PreviewRight_Text.text = ImageManager._instance.TextField.text;
-			PreviewRight_TextRect.sizeDelta = ((Component)ImageManager._instance.TextField).GetComponent<RectTransform>().sizeDelta;
-			((Component)PreviewRight_TextRect.parent).GetComponent<RectTransform>().sizeDelta = ((Component)((Component)ImageManager._instance.TextField).transform.parent).GetComponent<RectTransform>().sizeDelta;
+			PreviewRight_TextRect.sizeDelta = ImageManager._instance.TextField.GetComponent<RectTransform>().sizeDelta;
+			PreviewRight_TextRect.parent.GetComponent<RectTransform>().sizeDelta = ImageManager._instance.TextField.transform.parent.GetComponent<RectTransform>().sizeDelta;
 			Result result = ImageManager._instance.OCRIdentifyEditDic[ImageManager._instance.SelectPicNum];
 			if (ImageManager._instance.subPicCount > 0)
 			{
@@ -1611,8 +1611,8 @@ public class SecondPageManager : MonoBehaviour
 		{
 			while (PreviewRight_Images.Count > 0)
 			{
-				GameObject gameObject2 = PreviewRight_Images.Dequeue();
-				UnityEngine.Object.Destroy(gameObject2);
+				GameObject obj = PreviewRight_Images.Dequeue();
+				UnityEngine.Object.Destroy(obj);
 			}
 			PreviewPanel.SetActive(value: false);
 		});
@@ -1635,9 +1635,9 @@ public class SecondPageManager : MonoBehaviour
 			LeftPanel.transform.Find("PagePanel").GetComponent<Image>().gameObject.SetActive(value: false);
 			OpenPanel.SetActive(value: true);
 			LeftPanel.transform.Find("PagePanel/pagePanel/fileName").GetComponent<Text>().gameObject.SetActive(value: false);
-			ScrollRect component4 = LeftPanel.transform.Find("Scroll View").GetComponent<ScrollRect>();
-			component4.horizontal = false;
-			component4.vertical = true;
+			ScrollRect scrollRect = LeftPanel.transform.Find("Scroll View").GetComponent<ScrollRect>();
+			scrollRect.horizontal = false;
+			scrollRect.vertical = true;
 			OpenTools.gameObject.SetActive(value: true);
 			OpenBack.gameObject.SetActive(value: true);
 			OpenTools.gameObject.transform.Find("deletePanel/Image").gameObject.SetActive(value: false);
@@ -1647,9 +1647,9 @@ public class SecondPageManager : MonoBehaviour
 			IsOpen = false;
 			float x = OpenBack.GetComponent<RectTransform>().rect.size.x;
 			float y = OpenBack.GetComponent<RectTransform>().rect.size.y;
-			float num = float.Parse(Math.Floor((double)(x / 130f)).ToString());
-			int num2 = (int)Math.Floor((double)((float)content.childCount / num)) + 1;
-			float contentheight = (float)(num2 * 197);
+			float widthCount = float.Parse(Math.Floor((double)(x / 130f)).ToString());
+			int rowCount = (int)Math.Floor((double)((float)content.childCount / widthCount)) + 1;
+			float contentheight = rowCount * 197;
 			content.parent.parent.parent.GetComponent<RectTransform>().SetInsetAndSizeFromParentEdge(RectTransform.Edge.Left, 0f, x);
 			content.parent.parent.parent.GetComponent<RectTransform>().SetInsetAndSizeFromParentEdge(RectTransform.Edge.Bottom, 0f, y);
 			content.GetComponent<RectTransform>().SetInsetAndSizeFromParentEdge(RectTransform.Edge.Top, 0f, contentheight);
@@ -1701,37 +1701,37 @@ public class SecondPageManager : MonoBehaviour
 		{
 			GameObject gameObject = content.transform.Find(imageName).Find("Toggle/Image").gameObject;
 			Sprite sprite = gameObject.GetComponent<Image>().sprite;
-			Sprite sprite2 = FileManager.Instance().SpriteRotate(sprite, gameObject.GetComponent<RectTransform>(), ToRight);
-			gameObject.GetComponent<Image>().sprite = sprite2;
+			Sprite rotated = FileManager.Instance().SpriteRotate(sprite, gameObject.GetComponent<RectTransform>(), ToRight);
+			gameObject.GetComponent<Image>().sprite = rotated;
 			ClickImageDown component = content.transform.Find(imageName).Find("Toggle").GetComponent<ClickImageDown>();
 			// The rotation state is an index from 0 to 3 that wraps around: right turns go from 3
 			// to 0 and left turns from 0 to 3, so four turns in either direction return to the
 			// start.
 			if (ToRight)
 			{
-				int num = (int)component.imageRotate;
-				if (num < 3)
+				int rotation = (int)component.imageRotate;
+				if (rotation < 3)
 				{
-					num++;
+					rotation++;
 				}
-				else if (num == 3)
+				else if (rotation == 3)
 				{
-					num = 0;
+					rotation = 0;
 				}
-				component.imageRotate = (ImageRotateEnum)num;
+				component.imageRotate = (ImageRotateEnum)rotation;
 			}
 			else
 			{
-				int num2 = (int)component.imageRotate;
-				if (num2 > 0)
+				int rotation = (int)component.imageRotate;
+				if (rotation > 0)
 				{
-					num2--;
+					rotation--;
 				}
-				else if (num2 == 0)
+				else if (rotation == 0)
 				{
-					num2 = 3;
+					rotation = 3;
 				}
-				component.imageRotate = (ImageRotateEnum)num2;
+				component.imageRotate = (ImageRotateEnum)rotation;
 			}
 			// ToShow redraws the item with its new rotation.
 			component.ToShow();
@@ -1974,163 +1974,158 @@ public class SecondPageManager : MonoBehaviour
 		};
 		// Grouping example: 5 positions with 2 lines per chunk give ceil(5/2) = 3 chunks, {0,1},
 		// {2,3} and {4}. The remainder branch puts the last 5 % 2 = 1 entry into the final chunk.
-		string[] array = new string[Mathf.CeilToInt((float)picPos.Count / (float)line)];
-		int num = picPos.Count % line;
-		if (num == 0)
+		string[] posChunks = new string[Mathf.CeilToInt((float)picPos.Count / (float)line)];
+		int posRest = picPos.Count % line;
+		if (posRest == 0)
 		{
-			for (int i = 0; i < array.Length; i++)
+			for (int i = 0; i < posChunks.Length; i++)
 			{
 				for (int j = 0; j < line; j++)
 				{
-					array[i] += picPos[i * line + j] + ",";
+					posChunks[i] += picPos[i * line + j] + ",";
 				}
 			}
 		}
 		else
 		{
-			for (int k = 0; k < array.Length - 1; k++)
+			for (int k = 0; k < posChunks.Length - 1; k++)
 			{
 				for (int l = 0; l < line; l++)
 				{
-					array[k] += picPos[k * line + l] + ",";
+					posChunks[k] += picPos[k * line + l] + ",";
 				}
 			}
-			for (int num2 = num; num2 > 0; num2--)
+			for (int left = posRest; left > 0; left--)
 			{
-				array[array.Length - 1] += picPos[picPos.Count - num2] + ",";
+				posChunks[posChunks.Length - 1] += picPos[picPos.Count - left] + ",";
 			}
 		}
-		UnityEngine.Debug.Log("当前处理" + array[index]);
-		string[] array2 = array[index].Split(separator, StringSplitOptions.RemoveEmptyEntries);
+		UnityEngine.Debug.Log("当前处理" + posChunks[index]);
+		string[] numbers = posChunks[index].Split(separator, StringSplitOptions.RemoveEmptyEntries);
 		// The box starts as the first four numbers and then widens to the smallest lefts and tops
 		// and the largest rights and bottoms across every group in the chunk.
-		int[] array3 = new int[4];
+		int[] box = new int[4];
 		for (int m = 0; m < 4; m++)
 		{
-			array3[m] = int.Parse(array2[m]);
+			box[m] = int.Parse(numbers[m]);
 		}
-		int num3 = array2.Length / 4;
-		for (int n = 0; n < num3; n++)
+		int boxCount = numbers.Length / 4;
+		for (int n = 0; n < boxCount; n++)
 		{
-			if (int.Parse(array2[4 * n]) < array3[0])
+			if (int.Parse(numbers[4 * n]) < box[0])
 			{
-				array3[0] = int.Parse(array2[4 * n]);
+				box[0] = int.Parse(numbers[4 * n]);
 			}
-			if (int.Parse(array2[4 * n + 1]) < array3[1])
+			if (int.Parse(numbers[4 * n + 1]) < box[1])
 			{
-				array3[1] = int.Parse(array2[4 * n + 1]);
+				box[1] = int.Parse(numbers[4 * n + 1]);
 			}
-			if (int.Parse(array2[4 * n + 2]) > array3[2])
+			if (int.Parse(numbers[4 * n + 2]) > box[2])
 			{
-				array3[2] = int.Parse(array2[4 * n + 2]);
+				box[2] = int.Parse(numbers[4 * n + 2]);
 			}
-			if (int.Parse(array2[4 * n + 3]) > array3[3])
+			if (int.Parse(numbers[4 * n + 3]) > box[3])
 			{
-				array3[3] = int.Parse(array2[4 * n + 3]);
+				box[3] = int.Parse(numbers[4 * n + 3]);
 			}
 		}
 		// Clamping keeps the crop inside the texture.
-		array3[0] = Mathf.Clamp(array3[0], 0, sourceSprite.texture.width);
-		array3[1] = Mathf.Clamp(array3[1], 0, sourceSprite.texture.height);
-		array3[2] = Mathf.Clamp(array3[2], 0, sourceSprite.texture.width);
-		array3[3] = Mathf.Clamp(array3[3], 0, sourceSprite.texture.height);
-		Texture2D texture2D = new Texture2D(array3[2] - array3[0], array3[3] - array3[1]);
+		box[0] = Mathf.Clamp(box[0], 0, sourceSprite.texture.width);
+		box[1] = Mathf.Clamp(box[1], 0, sourceSprite.texture.height);
+		box[2] = Mathf.Clamp(box[2], 0, sourceSprite.texture.width);
+		box[3] = Mathf.Clamp(box[3], 0, sourceSprite.texture.height);
+		Texture2D texture2D = new Texture2D(box[2] - box[0], box[3] - box[1]);
 		// GetPixels counts rows from the bottom, so the top edge is flipped. A box from (10,20) to
 		// (110,60) on a 500-high texture reads 100 by 40 pixels starting at (10, 440).
-		Color[] pixels = sourceSprite.texture.GetPixels(array3[0], sourceSprite.texture.height - array3[3], array3[2] - array3[0], array3[3] - array3[1]);
+		Color[] pixels = sourceSprite.texture.GetPixels(box[0], sourceSprite.texture.height - box[3], box[2] - box[0], box[3] - box[1]);
 		texture2D.SetPixels(pixels);
 		texture2D.Apply();
 		// Wide crops are capped at 624 wide and at most 118 high; tall crops are capped at 118
 		// high with the width following the aspect ratio. A 1000 by 100 crop shows at 624 by 62.4,
 		// and a 300 by 50 crop stays 300 by 50.
-		float num4 = (float)texture2D.width / (float)texture2D.height;
-		if (num4 >= 1f)
+		float aspect = (float)texture2D.width / (float)texture2D.height;
+		if (aspect >= 1f)
 		{
-			float height2 = Mathf.Clamp(texture2D.width, 0, 624);
-			proofreadingImage.GetComponent<RectTransform>().sizeDelta = new Vector2(height2, Mathf.Clamp(height2 / num4, 0f, 118f));
+			float width = Mathf.Clamp(texture2D.width, 0, 624);
+			proofreadingImage.GetComponent<RectTransform>().sizeDelta = new Vector2(width, Mathf.Clamp(width / aspect, 0f, 118f));
 		}
 		else
 		{
-			float height3 = Mathf.Clamp(texture2D.height, 0, 118);
-			proofreadingImage.GetComponent<RectTransform>().sizeDelta = new Vector2(height3 * num4, height3);
+			float height = Mathf.Clamp(texture2D.height, 0, 118);
+			proofreadingImage.GetComponent<RectTransform>().sizeDelta = new Vector2(height * aspect, height);
 		}
 		proofreadingImage.GetComponent<Image>().sprite = Sprite.Create(texture2D, new Rect(0f, 0f, texture2D.width, texture2D.height), new Vector2(0.5f, 1f));
 		// The text lines are grouped the same way as the positions, and each chunk is joined with
 		// newlines with the trailing newline cut off.
-		string[] array4 = new string[Mathf.CeilToInt((float)content.Length / (float)line)];
-		int num5 = content.Length % line;
-		if (num5 == 0)
+		string[] textChunks = new string[Mathf.CeilToInt((float)content.Length / (float)line)];
+		int textRest = content.Length % line;
+		if (textRest == 0)
 		{
-			for (int num6 = 0; num6 < array4.Length; num6++)
+			for (int i = 0; i < textChunks.Length; i++)
 			{
-				for (int num7 = 0; num7 < line; num7++)
+				for (int j = 0; j < line; j++)
 				{
-					array4[num6] += content[num6 * line + num7] + "\n";
+					textChunks[i] += content[i * line + j] + "\n";
 				}
-				array4[num6] = array4[num6].Substring(0, array4[num6].Length - 1);
+				textChunks[i] = textChunks[i].Substring(0, textChunks[i].Length - 1);
 			}
 		}
 		else
 		{
-			for (int num8 = 0; num8 < array4.Length - 1; num8++)
+			for (int k = 0; k < textChunks.Length - 1; k++)
 			{
-				for (int num9 = 0; num9 < line; num9++)
+				for (int l = 0; l < line; l++)
 				{
-					array4[num8] += content[num8 * line + num9] + "\n";
+					textChunks[k] += content[k * line + l] + "\n";
 				}
-				array4[num8] = array4[num8].Substring(0, array4[num8].Length - 1);
+				textChunks[k] = textChunks[k].Substring(0, textChunks[k].Length - 1);
 			}
-			for (int num10 = num5; num10 > 0; num10--)
+			for (int left = textRest; left > 0; left--)
 			{
-				array4[array4.Length - 1] += content[content.Length - num10] + "\n";
+				textChunks[textChunks.Length - 1] += content[content.Length - left] + "\n";
 			}
-			array4[array4.Length - 1] = array4[array4.Length - 1].Substring(0, array4[array4.Length - 1].Length - 1);
+			textChunks[textChunks.Length - 1] = textChunks[textChunks.Length - 1].Substring(0, textChunks[textChunks.Length - 1].Length - 1);
 		}
 		// An index beyond the text's chunks leaves the edit field empty and highlights nothing.
-		if (array4.Length > index)
+		if (textChunks.Length > index)
 		{
-			proofreadingInputField.text = array4[index];
-			int num11 = 0;
-			char[] separator2 = new char[1]
+			proofreadingInputField.text = textChunks[index];
+			int sameCount = 0;
+			string upToChunk = string.Empty;
+			for (int i = 0; i < index + 1; i++)
 			{
-				'\n'
-			};
-			string[] array5 = ImageManager._instance.TextField.text.Split(separator2, StringSplitOptions.RemoveEmptyEntries);
-			string text = string.Empty;
-			for (int num12 = 0; num12 < index + 1; num12++)
-			{
-				text = text + array4[num12] + "\n";
+				upToChunk = upToChunk + textChunks[i] + "\n";
 			}
-			UnityEngine.Debug.Log("原文本：" + text);
-			string[] separator3 = new string[1]
+			UnityEngine.Debug.Log("原文本：" + upToChunk);
+			string[] chunkSeparator = new string[1]
 			{
-				array4[index]
+				textChunks[index]
 			};
-			string[] array6 = text.Split(separator3, StringSplitOptions.None);
-			for (int num13 = 0; num13 < array6.Length; num13++)
+			string[] pieces = upToChunk.Split(chunkSeparator, StringSplitOptions.None);
+			for (int i = 0; i < pieces.Length; i++)
 			{
-				UnityEngine.Debug.Log(array6[num13]);
+				UnityEngine.Debug.Log(pieces[i]);
 			}
 			// The text up to this chunk splits around each occurrence of it, so the number of
 			// pieces minus two counts the earlier occurrences and selects which one GetIndex
 			// locates in the text.
-			num11 = array6.Length - 2;
-			UnityEngine.Debug.Log("相同文本个数:" + num11);
-			string text2 = ImageManager._instance.TextField.text;
+			sameCount = pieces.Length - 2;
+			UnityEngine.Debug.Log("相同文本个数:" + sameCount);
+			string fieldText = ImageManager._instance.TextField.text;
 			// For multi-line chunks, runs of blank lines are collapsed so the text matches the
 			// chunk, which was built from non-empty lines. The collapsed text is what gets written
 			// back to the field.
 			if (line != 1)
 			{
-				while (text2.Contains("\n\n"))
+				while (fieldText.Contains("\n\n"))
 				{
-					text2 = text2.Replace("\n\n", "\n");
+					fieldText = fieldText.Replace("\n\n", "\n");
 				}
 			}
-			int index2 = GetIndex(text2, array4[index], num11);
-			string text3 = text2.Remove(index2, array4[index].Length);
-			text3 = text3.Insert(index2, "<color=red>" + array4[index] + "</color>");
-			ImageManager._instance.TextField.text = text3;
+			int start = GetIndex(fieldText, textChunks[index], sameCount);
+			string highlighted = fieldText.Remove(start, textChunks[index].Length);
+			highlighted = highlighted.Insert(start, "<color=red>" + textChunks[index] + "</color>");
+			ImageManager._instance.TextField.text = highlighted;
 		}
 		else
 		{
@@ -2150,38 +2145,38 @@ public class SecondPageManager : MonoBehaviour
 		{
 			'\n'
 		};
-		string[] array = ImageManager._instance.TextField.text.Split(separator, StringSplitOptions.RemoveEmptyEntries);
-		string[] array2 = new string[Mathf.CeilToInt((float)array.Length / (float)line)];
-		int num = array.Length % line;
-		if (num == 0)
+		string[] lines = ImageManager._instance.TextField.text.Split(separator, StringSplitOptions.RemoveEmptyEntries);
+		string[] chunks = new string[Mathf.CeilToInt((float)lines.Length / (float)line)];
+		int rest = lines.Length % line;
+		if (rest == 0)
 		{
-			for (int i = 0; i < array2.Length; i++)
+			for (int i = 0; i < chunks.Length; i++)
 			{
 				for (int j = 0; j < line; j++)
 				{
-					array2[i] += array[i * line + j] + "\n";
+					chunks[i] += lines[i * line + j] + "\n";
 				}
-				array2[i] = array2[i].Substring(0, array2[i].Length - 1);
-				UnityEngine.Debug.Log(array2[i]);
+				chunks[i] = chunks[i].Substring(0, chunks[i].Length - 1);
+				UnityEngine.Debug.Log(chunks[i]);
 			}
 		}
 		else
 		{
-			for (int k = 0; k < array2.Length - 1; k++)
+			for (int k = 0; k < chunks.Length - 1; k++)
 			{
 				for (int l = 0; l < line; l++)
 				{
-					array2[k] += array[k * line + l] + "\n";
+					chunks[k] += lines[k * line + l] + "\n";
 				}
-				array2[k] = array2[k].Substring(0, array2[k].Length - 1);
+				chunks[k] = chunks[k].Substring(0, chunks[k].Length - 1);
 			}
-			for (int num2 = num; num2 > 0; num2--)
+			for (int left = rest; left > 0; left--)
 			{
-				array2[array2.Length - 1] += array[array.Length - num2] + "\n";
+				chunks[chunks.Length - 1] += lines[lines.Length - left] + "\n";
 			}
-			array2[array2.Length - 1] = array2[array2.Length - 1].Substring(0, array2[array2.Length - 1].Length - 1);
+			chunks[chunks.Length - 1] = chunks[chunks.Length - 1].Substring(0, chunks[chunks.Length - 1].Length - 1);
 		}
-		ImageManager._instance.TextField.text = ImageManager._instance.TextField.text.Replace(array2[proofreadingIndex], "<color=red>" + proofreadingInputField.text + "</color>");
+		ImageManager._instance.TextField.text = ImageManager._instance.TextField.text.Replace(chunks[proofreadingIndex], "<color=red>" + proofreadingInputField.text + "</color>");
 	}
 
 	/// <summary>
@@ -2517,14 +2512,14 @@ public class SecondPageManager : MonoBehaviour
 		if (Input.GetKeyDown(KeyCode.DownArrow) && UpAndDownArrow)
 		{
 			pageInputField.text = Mathf.Clamp(int.Parse(pageInputField.text) + 1, 1, content.childCount).ToString();
-			float num = _instance.content.childCount;
-			_instance.ImageItemBar.value = 1f - (((float)int.Parse(pageInputField.text) < num / 2f) ? ((float)(int.Parse(pageInputField.text) - 1) / num) : ((float)(int.Parse(pageInputField.text) + 1) / num));
+			float pageCount = _instance.content.childCount;
+			_instance.ImageItemBar.value = 1f - ((int.Parse(pageInputField.text) < pageCount / 2f) ? ((int.Parse(pageInputField.text) - 1) / pageCount) : ((int.Parse(pageInputField.text) + 1) / pageCount));
 		}
 		if (Input.GetKeyDown(KeyCode.UpArrow) && UpAndDownArrow)
 		{
 			pageInputField.text = Mathf.Clamp(int.Parse(pageInputField.text) - 1, 1, content.childCount).ToString();
-			float num2 = _instance.content.childCount;
-			_instance.ImageItemBar.value = 1f - (((float)int.Parse(pageInputField.text) < num2 / 2f) ? ((float)(int.Parse(pageInputField.text) - 1) / num2) : ((float)(int.Parse(pageInputField.text) + 1) / num2));
+			float pageCount = _instance.content.childCount;
+			_instance.ImageItemBar.value = 1f - ((int.Parse(pageInputField.text) < pageCount / 2f) ? ((int.Parse(pageInputField.text) - 1) / pageCount) : ((int.Parse(pageInputField.text) + 1) / pageCount));
 		}
 		// Ctrl+S saves at any time. Undo and redo keys are ignored while the proofreading or find
 		// panel is open.
