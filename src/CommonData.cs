@@ -9,7 +9,7 @@ using UnityEngine;
 public class CommonData
 {
     /// <summary>
-    /// Digits and dots only: UpdateManager compares versions with the dots removed.
+    /// Digits and dots only: UpdateManager compares versions part by part with System.Version.
     /// </summary>
     public static string Version = "1.0.0";
 

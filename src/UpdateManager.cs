@@ -9,7 +9,6 @@ using UnityEngine;
 using UnityEngine.UI;
 using ICSharpCode.SharpZipLib.Zip;
 using System.Threading;
-using System.Net.Sockets;
 
 public class UpdateManager : MonoBehaviour {
 
@@ -27,13 +26,13 @@ public class UpdateManager : MonoBehaviour {
 
     #endregion
 
-    #region 字母接龙解压
-    private Thread connectThread;
+    #region 解压更新包
+    private Thread unzipThread;
 
     public static string oldversion ;
     public static string nowVersion;
     public string runFile;
-    string runDirectory1;
+    string exeDirectory;
     public string runDirectory;
     public bool unZipOk;
     #endregion
@@ -55,8 +54,8 @@ public class UpdateManager : MonoBehaviour {
         _instance = this;
         runFile = System.Diagnostics.Process.GetCurrentProcess().MainModule.FileName;//获取当前文件的运行目录
         desktop = System.Environment.GetFolderPath(System.Environment.SpecialFolder.Desktop) + "\\";
-        runDirectory1 = runFile.Substring(0, runFile.LastIndexOf(Path.DirectorySeparatorChar));
-        runDirectory = runDirectory1.Substring(0, runDirectory1.LastIndexOf(Path.DirectorySeparatorChar)); //打包后的文件路径
+        exeDirectory = runFile.Substring(0, runFile.LastIndexOf(Path.DirectorySeparatorChar));
+        runDirectory = exeDirectory.Substring(0, exeDirectory.LastIndexOf(Path.DirectorySeparatorChar)); //打包后的文件路径
         CommonData.WriteIntoTxt(runDirectory);
         UIRoot = GameObject.FindGameObjectWithTag("UI").transform;
         NetWorkToast = UIRoot.Find("Panel/NetWorkToast").gameObject;
@@ -159,15 +158,15 @@ public class UpdateManager : MonoBehaviour {
             return;
         }
 
-        connectThread = new Thread(SocketReceive);
-        connectThread.Start();
+        unzipThread = new Thread(UnzipUpdate);
+        unzipThread.Start();
 
         
     }
     //解压收到的zip文件
-    void SocketReceive()
+    void UnzipUpdate()
     {
-        rec callback = new rec();
+        UpdateUnzipCallback callback = new UpdateUnzipCallback();
 
         while (true)
         {
@@ -180,11 +179,11 @@ public class UpdateManager : MonoBehaviour {
                 CommonData.WriteIntoTxt(ex.ToString());
             }
 
-            connectThread.Abort();
+            unzipThread.Abort();
             break;
         }
     }
-    private class rec : ZipUtility.UnzipCallback
+    private class UpdateUnzipCallback : ZipUtility.UnzipCallback
     {
 
         public override void OnPostUnzip(ZipEntry _entry)
