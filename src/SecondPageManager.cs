@@ -2247,8 +2247,8 @@ public class SecondPageManager : MonoBehaviour
 			}
 			// Content is sized one slot larger than the remaining items, at FirstPageManager's
 			// item width.
-			float num = (float)((content.childCount + 1) * FirstPageManager._instance.imageItemWidth);
-			content.SetInsetAndSizeFromParentEdge(RectTransform.Edge.Top, 0f, num);
+			float contentSize = (content.childCount + 1) * FirstPageManager._instance.imageItemWidth;
+			content.SetInsetAndSizeFromParentEdge(RectTransform.Edge.Top, 0f, contentSize);
 		}
 		PagePanel.SetActive(value: true);
 		foreach (Transform item in content.transform)
@@ -2311,14 +2311,14 @@ public class SecondPageManager : MonoBehaviour
 			// Otherwise the page after the deleted one is tried first, then the one before it,
 			// then the first remaining item. With Item_4 deleted, Item_5 is chosen if it exists,
 			// else Item_3.
-			int num2 = int.Parse(ImageManager._instance.selectImageItemIndex.Substring(ImageManager._instance.selectImageItemIndex.IndexOf("_") + 1));
-			UnityEngine.Debug.Log(num2);
-			ImageManager._instance.selectImageItemIndex = "Item_" + (num2 + 1);
+			int selectedId = int.Parse(ImageManager._instance.selectImageItemIndex.Substring(ImageManager._instance.selectImageItemIndex.IndexOf("_") + 1));
+			UnityEngine.Debug.Log(selectedId);
+			ImageManager._instance.selectImageItemIndex = "Item_" + (selectedId + 1);
 			ImageManager._instance.SelectPicNum = -1;
 			Transform transform = content.transform.Find(ImageManager._instance.selectImageItemIndex);
 			if (transform == null)
 			{
-				ImageManager._instance.selectImageItemIndex = "Item_" + (num2 - 1);
+				ImageManager._instance.selectImageItemIndex = "Item_" + (selectedId - 1);
 				transform = content.transform.Find(ImageManager._instance.selectImageItemIndex);
 			}
 			if (transform == null)
@@ -2404,15 +2404,15 @@ public class SecondPageManager : MonoBehaviour
 	/// </summary>
 	private int GetIndex(string oldStr, string findStr, int count)
 	{
-		int num = 0;
-		int num2 = 0;
-		string text = oldStr;
-		for (; num <= count; num++)
+		int found = 0;
+		int index = 0;
+		string original = oldStr;
+		for (; found <= count; found++)
 		{
-			num2 = ((num != 0) ? (num2 + (oldStr.IndexOf(findStr) + findStr.Length)) : (num2 + oldStr.IndexOf(findStr)));
-			oldStr = text.Substring(num2 + findStr.Length);
+			index = ((found != 0) ? (index + (oldStr.IndexOf(findStr) + findStr.Length)) : (index + oldStr.IndexOf(findStr)));
+			oldStr = original.Substring(index + findStr.Length);
 		}
-		return num2;
+		return index;
 	}
 
 	/// <summary>
@@ -2767,19 +2767,19 @@ public class SecondPageManager : MonoBehaviour
 			component.result.imageDetail = string.Empty;
 			result = new Result();
 			ImageManager._instance.SelectText = ImageManager._instance.TextField.text;
-			string text = string.Empty;
+			string layout = string.Empty;
 			// Each ImageDetail entry becomes "Pictures," or "Character,", mirrored into the item's
 			// result so both hold the same layout list.
 			for (int i = 0; i < ImageManager._instance.ImageDetail.Count; i++)
 			{
 				if (ImageManager._instance.ImageDetail[i] != "Pictures")
 				{
-					text += "Character,";
+					layout += "Character,";
 					component.result.imageDetail += "Character,";
 				}
 				else
 				{
-					text += "Pictures,";
+					layout += "Pictures,";
 					component.result.imageDetail += "Pictures,";
 				}
 			}
@@ -2789,38 +2789,38 @@ public class SecondPageManager : MonoBehaviour
 			// picture on row 1 gives
 			// "Character,Pictures,textByte<text>SubTexture1,200,100,<length>,<base64>". AllPutOut
 			// splits on the same markers, so changing them on one side alone breaks the export.
-			byte[] bytes = Encoding.Default.GetBytes(text + "textByte" + ImageManager._instance.TextField.text);
-			byte[] array;
+			byte[] textBytes = Encoding.Default.GetBytes(layout + "textByte" + ImageManager._instance.TextField.text);
+			byte[] record;
 			// With pictures, the text bytes and the picture bytes are copied into one buffer;
 			// without them, the buffer holds only the text bytes.
 			if (ImageManager._instance.subPicCount > 0)
 			{
-				string text2 = string.Empty;
+				string pictures = string.Empty;
 				for (int j = 0; j < ImageManager._instance.subPicCount; j++)
 				{
-					text2 = text2 + "SubTexture" + picRealIndex_Y[j] + "," + picTexture[j].width + "," + picTexture[j].height + "," + SubPicToSort[j].Length + "," + Convert.ToBase64String(SubPicToSort[j]);
+					pictures = pictures + "SubTexture" + picRealIndex_Y[j] + "," + picTexture[j].width + "," + picTexture[j].height + "," + SubPicToSort[j].Length + "," + Convert.ToBase64String(SubPicToSort[j]);
 				}
-				byte[] bytes2 = Encoding.Default.GetBytes(text2);
-				array = new byte[bytes.Length + bytes2.Length];
-				for (int k = 0; k < bytes.Length; k++)
+				byte[] pictureBytes = Encoding.Default.GetBytes(pictures);
+				record = new byte[textBytes.Length + pictureBytes.Length];
+				for (int k = 0; k < textBytes.Length; k++)
 				{
-					array[k] = bytes[k];
+					record[k] = textBytes[k];
 				}
-				for (int l = 0; l < bytes2.Length; l++)
+				for (int l = 0; l < pictureBytes.Length; l++)
 				{
-					array[bytes.Length + l] = bytes2[l];
+					record[textBytes.Length + l] = pictureBytes[l];
 				}
 			}
 			else
 			{
-				array = new byte[bytes.Length];
-				for (int m = 0; m < bytes.Length; m++)
+				record = new byte[textBytes.Length];
+				for (int m = 0; m < textBytes.Length; m++)
 				{
-					array[m] = bytes[m];
+					record[m] = textBytes[m];
 				}
 			}
 			// The byte record is written on every save.
-			FileManager.Instance().WriteOCRDataToFile(ImageManager._instance.SelectPicNum, array);
+			FileManager.Instance().WriteOCRDataToFile(ImageManager._instance.SelectPicNum, record);
 			result.text = ImageManager._instance.TextField.text;
 			result.PicRealIndex = ImageManager._instance.PicRealIndex;
 			result.PicRealPos_X = ImageManager._instance.PicRealPos_X;
@@ -2833,7 +2833,7 @@ public class SecondPageManager : MonoBehaviour
 				UnityEngine.Debug.Log("覆盖" + ImageManager._instance.SelectPicNum);
 				FileManager.Instance().WriteOCRDataToFile(ImageManager._instance.SelectPicNum, result);
 			}
-			else if (text != string.Empty)
+			else if (layout != string.Empty)
 			{
 				UnityEngine.Debug.Log("增加" + ImageManager._instance.SelectPicNum);
 				FileManager.Instance().WriteOCRDataToFile(ImageManager._instance.SelectPicNum, result);
@@ -2893,18 +2893,18 @@ public class SecondPageManager : MonoBehaviour
 					if (picRealIndex_Y[l] <= picRealIndex_Y[k] + 3 && PicRealPos_X[k] > PicRealPos_X[l])
 					{
 						UnityEngine.Debug.Log("排序----------------");
-						byte[] value = SubPicToSort[k];
+						byte[] swapBytes = SubPicToSort[k];
 						SubPicToSort[k] = SubPicToSort[l];
-						SubPicToSort[l] = value;
-						Texture2D value2 = picTexture[k];
+						SubPicToSort[l] = swapBytes;
+						Texture2D swapTexture = picTexture[k];
 						picTexture[k] = picTexture[l];
-						picTexture[l] = value2;
-						int value3 = picRealIndex_Y[k];
+						picTexture[l] = swapTexture;
+						int swapRow = picRealIndex_Y[k];
 						picRealIndex_Y[k] = picRealIndex_Y[l];
-						picRealIndex_Y[l] = value3;
-						int value4 = PicRealPos_X[k];
+						picRealIndex_Y[l] = swapRow;
+						int swapX = PicRealPos_X[k];
 						PicRealPos_X[k] = PicRealPos_X[l];
-						PicRealPos_X[l] = value4;
+						PicRealPos_X[l] = swapX;
 					}
 				}
 			}
