@@ -2957,65 +2957,65 @@ public class SecondPageManager : MonoBehaviour
 			if (www.isDone && www.error == null)
 			{
 				string fileText = Encoding.Default.GetString(www.bytes);
-				string[] array = fileText.Split(new string[1]
+				string[] parts = fileText.Split(new string[1]
 				{
 					"textByte"
 				}, StringSplitOptions.RemoveEmptyEntries);
 				// A record with nothing after "textByte", a page whose text was cleared, adds nothing.
-				if (array.Length > 1)
+				if (parts.Length > 1)
 				{
-					List<string> list = new List<string>();
-					Dictionary<int, byte[]> dictionary = new Dictionary<int, byte[]>();
-					string[] array2 = array[0].Split(',');
-					foreach (string text in array2)
+					List<string> layout = new List<string>();
+					Dictionary<int, byte[]> pictures = new Dictionary<int, byte[]>();
+					string[] layoutParts = parts[0].Split(',');
+					foreach (string text in layoutParts)
 					{
 						if (text != string.Empty)
 						{
-							list.Add(text);
+							layout.Add(text);
 							UnityEngine.Debug.Log(text);
 						}
 					}
-					string[] array3 = array[1].Split(new string[1]
+					string[] chunks = parts[1].Split(new string[1]
 					{
 						"SubTexture"
 					}, StringSplitOptions.RemoveEmptyEntries);
-					UnityEngine.Debug.Log(array3.Length + array3[0]);
-					string[] array4 = array3[0].Split(new string[1]
+					UnityEngine.Debug.Log(chunks.Length + chunks[0]);
+					string[] lines = chunks[0].Split(new string[1]
 					{
 						"\n"
 					}, StringSplitOptions.None);
-					UnityEngine.Debug.Log(array4.Length);
-					int[] array5 = new int[array3.Length - 1];
-					int[] array6 = new int[array3.Length - 1];
-					int[] array7 = new int[array3.Length - 1];
+					UnityEngine.Debug.Log(lines.Length);
+					int[] rows = new int[chunks.Length - 1];
+					int[] widths = new int[chunks.Length - 1];
+					int[] heights = new int[chunks.Length - 1];
 					// With picture records, a single picture goes after as many text lines as its
 					// row index, followed by the remaining lines. With more pictures the layout
 					// list is walked: text entries take the next line, and consecutive pictures on
 					// the same row share one centered run.
-					if (array3.Length > 1)
+					if (chunks.Length > 1)
 					{
 						UnityEngine.Debug.Log("有图片");
-						for (int k = 1; k < array3.Length; k++)
+						for (int k = 1; k < chunks.Length; k++)
 						{
-							string[] array8 = array3[k].Split(',');
-							byte[] buffer = Convert.FromBase64String(array8[4]);
-							array5[k - 1] = int.Parse(array8[0]);
-							array6[k - 1] = int.Parse(array8[1]);
-							array7[k - 1] = int.Parse(array8[2]);
-							dictionary.Add(k - 1, buffer);
+							string[] fields = chunks[k].Split(',');
+							byte[] buffer = Convert.FromBase64String(fields[4]);
+							rows[k - 1] = int.Parse(fields[0]);
+							widths[k - 1] = int.Parse(fields[1]);
+							heights[k - 1] = int.Parse(fields[2]);
+							pictures.Add(k - 1, buffer);
 						}
-						if (array3.Length == 2)
+						if (chunks.Length == 2)
 						{
-							for (int num = 0; num < array5[0]; num++)
+							for (int row = 0; row < rows[0]; row++)
 							{
 								NPOI.XWPF.UserModel.XWPFParagraph xWPFParagraph = doc.CreateParagraph();
 								xWPFParagraph.Alignment = NPOI.XWPF.UserModel.ParagraphAlignment.LEFT;
 								NPOI.XWPF.UserModel.XWPFRun xWPFRun = xWPFParagraph.CreateRun();
 								xWPFRun.FontFamily = "宋体";
 								xWPFRun.FontSize = 9;
-								if (num < array4.Length && array4[num].Length != 0)
+								if (row < lines.Length && lines[row].Length != 0)
 								{
-									xWPFRun.SetText(array4[num]);
+									xWPFRun.SetText(lines[row]);
 								}
 							}
 							NPOI.XWPF.UserModel.XWPFParagraph xWPFParagraph2 = doc.CreateParagraph();
@@ -3025,52 +3025,52 @@ public class SecondPageManager : MonoBehaviour
 							// height kept in proportion; narrower ones use width and height times
 							// 5000. A 1972 by 400 picture gives 4930000 by (400 / 4) * 5000 =
 							// 500000, and a 400 by 300 picture gives 2000000 by 1500000.
-							if (array6[0] * 5000 > 4930000)
+							if (widths[0] * 5000 > 4930000)
 							{
-								float num2 = (float)array6[0] / 493f;
-								float num3 = (float)array7[0] / num2;
-								xWPFRun2.AddPicture(byte2stream(dictionary[0]), 5, "1.png", 4930000, (int)(num3 * 5000f));
+								float scale = (float)widths[0] / 493f;
+								float height = (float)heights[0] / scale;
+								xWPFRun2.AddPicture(byte2stream(pictures[0]), 5, "1.png", 4930000, (int)(height * 5000f));
 							}
 							else
 							{
-								xWPFRun2.AddPicture(byte2stream(dictionary[0]), 5, "1.png", Mathf.Clamp(array6[0] * 5000, 0, 4930000), array7[0] * 5000);
+								xWPFRun2.AddPicture(byte2stream(pictures[0]), 5, "1.png", Mathf.Clamp(widths[0] * 5000, 0, 4930000), heights[0] * 5000);
 							}
-							for (int num4 = array5[0]; num4 < array4.Length; num4++)
+							for (int row = rows[0]; row < lines.Length; row++)
 							{
 								NPOI.XWPF.UserModel.XWPFParagraph xWPFParagraph3 = doc.CreateParagraph();
 								xWPFParagraph3.Alignment = NPOI.XWPF.UserModel.ParagraphAlignment.LEFT;
 								NPOI.XWPF.UserModel.XWPFRun xWPFRun3 = xWPFParagraph3.CreateRun();
 								xWPFRun3.FontFamily = "宋体";
 								xWPFRun3.FontSize = 9;
-								if (num4 < array4.Length && array4[num4].Length != 0)
+								if (row < lines.Length && lines[row].Length != 0)
 								{
-									UnityEngine.Debug.Log(array4[num4]);
-									xWPFRun3.SetText(array4[num4]);
+									UnityEngine.Debug.Log(lines[row]);
+									xWPFRun3.SetText(lines[row]);
 								}
 							}
 						}
 						else
 						{
-							int num5 = -1;
-							int num6 = -1;
+							int lineIndex = -1;
+							int pictureIndex = -1;
 							int j;
-							for (j = 0; j < list.Count; j++)
+							for (j = 0; j < layout.Count; j++)
 							{
 								UnityEngine.Debug.Log(j);
-								if (list[j] != "Pictures")
+								if (layout[j] != "Pictures")
 								{
-									num5++;
-									UnityEngine.Debug.Log("文字" + num5);
+									lineIndex++;
+									UnityEngine.Debug.Log("文字" + lineIndex);
 									NPOI.XWPF.UserModel.XWPFParagraph xWPFParagraph4 = doc.CreateParagraph();
 									xWPFParagraph4.Alignment = NPOI.XWPF.UserModel.ParagraphAlignment.LEFT;
 									NPOI.XWPF.UserModel.XWPFRun xWPFRun4 = xWPFParagraph4.CreateRun();
 									xWPFRun4.FontFamily = "宋体";
 									xWPFRun4.FontSize = 9;
-									if (num5 < array4.Length)
+									if (lineIndex < lines.Length)
 									{
-										if (array4[num5].Length != 0)
+										if (lines[lineIndex].Length != 0)
 										{
-											xWPFRun4.SetText(array4[num5]);
+											xWPFRun4.SetText(lines[lineIndex]);
 										}
 									}
 									else
@@ -3079,49 +3079,49 @@ public class SecondPageManager : MonoBehaviour
 									}
 									continue;
 								}
-								num6++;
-								UnityEngine.Debug.Log("图片：：" + num6);
+								pictureIndex++;
+								UnityEngine.Debug.Log("图片：：" + pictureIndex);
 								NPOI.XWPF.UserModel.XWPFParagraph xWPFParagraph5 = doc.CreateParagraph();
 								xWPFParagraph5.Alignment = NPOI.XWPF.UserModel.ParagraphAlignment.CENTER;
 								NPOI.XWPF.UserModel.XWPFRun xWPFRun5 = xWPFParagraph5.CreateRun();
-								if (array6[num6] * 5000 > 4930000)
+								if (widths[pictureIndex] * 5000 > 4930000)
 								{
-									float num7 = (float)array6[num6] / 493f;
-									float num8 = (float)array7[num6] / num7;
-									xWPFRun5.AddPicture(byte2stream(dictionary[num6]), 5, "1.png", 4930000, (int)(num8 * 5000f));
+									float scale = (float)widths[pictureIndex] / 493f;
+									float height = (float)heights[pictureIndex] / scale;
+									xWPFRun5.AddPicture(byte2stream(pictures[pictureIndex]), 5, "1.png", 4930000, (int)(height * 5000f));
 								}
 								else
 								{
-									xWPFRun5.AddPicture(byte2stream(dictionary[num6]), 5, "1.png", Mathf.Clamp(array6[num6] * 5000, 0, 4930000), array7[num6] * 5000);
+									xWPFRun5.AddPicture(byte2stream(pictures[pictureIndex]), 5, "1.png", Mathf.Clamp(widths[pictureIndex] * 5000, 0, 4930000), heights[pictureIndex] * 5000);
 								}
-								while (j < list.Count - 1)
+								while (j < layout.Count - 1)
 								{
 									j++;
 									UnityEngine.Debug.Log(j);
-									if (!(list[j] == "Pictures"))
+									if (!(layout[j] == "Pictures"))
 									{
 										j--;
 										UnityEngine.Debug.Log("break");
 										break;
 									}
-									num6++;
-									UnityEngine.Debug.Log("图片：" + num6);
-									if (array5[num6 - 1] == array5[num6])
+									pictureIndex++;
+									UnityEngine.Debug.Log("图片：" + pictureIndex);
+									if (rows[pictureIndex - 1] == rows[pictureIndex])
 									{
-										if (array6[num6] * 5000 > 4930000)
+										if (widths[pictureIndex] * 5000 > 4930000)
 										{
-											float num9 = (float)array6[num6] / 493f;
-											float num10 = (float)array7[num6] / num9;
-											xWPFRun5.AddPicture(byte2stream(dictionary[num6]), 5, "1.png", 4930000, (int)(num10 * 5000f));
+											float scale = (float)widths[pictureIndex] / 493f;
+											float height = (float)heights[pictureIndex] / scale;
+											xWPFRun5.AddPicture(byte2stream(pictures[pictureIndex]), 5, "1.png", 4930000, (int)(height * 5000f));
 										}
 										else
 										{
-											xWPFRun5.AddPicture(byte2stream(dictionary[num6]), 5, "1.png", Mathf.Clamp(array6[num6] * 5000, 0, 4930000), array7[num6] * 5000);
+											xWPFRun5.AddPicture(byte2stream(pictures[pictureIndex]), 5, "1.png", Mathf.Clamp(widths[pictureIndex] * 5000, 0, 4930000), heights[pictureIndex] * 5000);
 										}
 									}
 									else
 									{
-										num6--;
+										pictureIndex--;
 										j--;
 										UnityEngine.Debug.Log("break");
 										break;
@@ -3130,25 +3130,25 @@ public class SecondPageManager : MonoBehaviour
 							}
 						}
 					}
-					else if (array[1].StartsWith("SubTexture"))
+					else if (parts[1].StartsWith("SubTexture"))
 					{
 						// A page with a picture and no text: the text after "textByte" is one
 						// picture record, and the split leaves it without its marker.
 						UnityEngine.Debug.Log("有1张图片没文字");
-						string[] array9 = array4[0].Split(',');
-						byte[] buffer2 = Convert.FromBase64String(array9[4]);
+						string[] fields = lines[0].Split(',');
+						byte[] buffer = Convert.FromBase64String(fields[4]);
 						NPOI.XWPF.UserModel.XWPFParagraph xWPFParagraph6 = doc.CreateParagraph();
 						xWPFParagraph6.Alignment = NPOI.XWPF.UserModel.ParagraphAlignment.CENTER;
 						NPOI.XWPF.UserModel.XWPFRun xWPFRun6 = xWPFParagraph6.CreateRun();
-						if (int.Parse(array9[1]) * 5000 > 4930000)
+						if (int.Parse(fields[1]) * 5000 > 4930000)
 						{
-							float num11 = (float)int.Parse(array9[1]) / 493f;
-							float num12 = (float)int.Parse(array9[2]) / num11;
-							xWPFRun6.AddPicture(byte2stream(buffer2), 5, "1.png", 4930000, (int)(num12 * 5000f));
+							float scale = (float)int.Parse(fields[1]) / 493f;
+							float height = (float)int.Parse(fields[2]) / scale;
+							xWPFRun6.AddPicture(byte2stream(buffer), 5, "1.png", 4930000, (int)(height * 5000f));
 						}
 						else
 						{
-							xWPFRun6.AddPicture(byte2stream(buffer2), 5, "1.png", Mathf.Clamp(int.Parse(array9[1]) * 5000, 0, 4930000), int.Parse(array9[2]) * 5000);
+							xWPFRun6.AddPicture(byte2stream(buffer), 5, "1.png", Mathf.Clamp(int.Parse(fields[1]) * 5000, 0, 4930000), int.Parse(fields[2]) * 5000);
 						}
 					}
 					else
@@ -3156,16 +3156,16 @@ public class SecondPageManager : MonoBehaviour
 						// Text only: each line becomes a left-aligned 9-point paragraph, and empty
 						// lines stay as empty paragraphs.
 						UnityEngine.Debug.Log("没图片有文字");
-						for (int num13 = 0; num13 < array4.Length; num13++)
+						for (int lineIndex = 0; lineIndex < lines.Length; lineIndex++)
 						{
 							NPOI.XWPF.UserModel.XWPFParagraph xWPFParagraph7 = doc.CreateParagraph();
 							xWPFParagraph7.Alignment = NPOI.XWPF.UserModel.ParagraphAlignment.LEFT;
 							NPOI.XWPF.UserModel.XWPFRun xWPFRun7 = xWPFParagraph7.CreateRun();
 							xWPFRun7.FontFamily = "宋体";
 							xWPFRun7.FontSize = 9;
-							if (num13 < array4.Length && array4[num13].Length != 0)
+							if (lineIndex < lines.Length && lines[lineIndex].Length != 0)
 							{
-								xWPFRun7.SetText(array4[num13]);
+								xWPFRun7.SetText(lines[lineIndex]);
 							}
 						}
 					}
@@ -3177,21 +3177,21 @@ public class SecondPageManager : MonoBehaviour
 		}
 		if (DllScript.GetSaveFileName(Saveofn))
 		{
-			string[] array10 = Saveofn.file.Split(new string[1]
+			string[] fileParts = Saveofn.file.Split(new string[1]
 			{
 				"\0"
 			}, StringSplitOptions.RemoveEmptyEntries);
-			int startIndex = array10[0].IndexOf("\\");
-			SavePath = array10[0].Insert(startIndex, "/");
+			int startIndex = fileParts[0].IndexOf("\\");
+			SavePath = fileParts[0].Insert(startIndex, "/");
 			SavePath = SavePath.Replace("\\", "/");
 			FileInfo fileInfo = new FileInfo(SavePath);
 			// An existing file is overwritten only when the message box returns 1; otherwise
 			// nothing is written. After a write, AfterPutOut opens the folder 1.5 s later.
 			if (fileInfo.Exists)
 			{
-				int num15 = DllScript.MessageBox(IntPtr.Zero, SavePath.Substring(SavePath.LastIndexOf("/") + 1) + " 已存在， \n确认要覆盖文件吗", "确认导出为", 1);
-				UnityEngine.Debug.Log(num15);
-				if (num15 == 1)
+				int answer = DllScript.MessageBox(IntPtr.Zero, SavePath.Substring(SavePath.LastIndexOf("/") + 1) + " 已存在， \n确认要覆盖文件吗", "确认导出为", 1);
+				UnityEngine.Debug.Log(answer);
+				if (answer == 1)
 				{
 					FileStream fileStream = new FileStream(SavePath, FileMode.Create);
 					doc.Write(fileStream);
@@ -3201,9 +3201,9 @@ public class SecondPageManager : MonoBehaviour
 			}
 			else
 			{
-				FileStream fileStream2 = new FileStream(SavePath, FileMode.Create);
-				doc.Write(fileStream2);
-				fileStream2.Close();
+				FileStream fileStream = new FileStream(SavePath, FileMode.Create);
+				doc.Write(fileStream);
+				fileStream.Close();
 				Invoke("AfterPutOut", 1.5f);
 			}
 		}
@@ -3226,21 +3226,21 @@ public class SecondPageManager : MonoBehaviour
 			{
 				"\n"
 			};
-			string[] array = selectText.Split(separator, StringSplitOptions.None);
-			UnityEngine.Debug.Log(array.Length);
+			string[] lines = selectText.Split(separator, StringSplitOptions.None);
+			UnityEngine.Debug.Log(lines.Length);
 			// No pictures: one paragraph per line.
 			if (ImageManager._instance.subPicCount == 0)
 			{
-				for (int i = 0; i < array.Length; i++)
+				for (int i = 0; i < lines.Length; i++)
 				{
 					NPOI.XWPF.UserModel.XWPFParagraph xWPFParagraph = xWPFDocument.CreateParagraph();
 					xWPFParagraph.Alignment = NPOI.XWPF.UserModel.ParagraphAlignment.LEFT;
 					NPOI.XWPF.UserModel.XWPFRun xWPFRun = xWPFParagraph.CreateRun();
 					xWPFRun.FontFamily = "宋体";
 					xWPFRun.FontSize = 9;
-					if (i < array.Length && array[i].Length != 0)
+					if (i < lines.Length && lines[i].Length != 0)
 					{
-						xWPFRun.SetText(array[i]);
+						xWPFRun.SetText(lines[i]);
 					}
 				}
 			}
@@ -3255,9 +3255,9 @@ public class SecondPageManager : MonoBehaviour
 					NPOI.XWPF.UserModel.XWPFRun xWPFRun2 = xWPFParagraph2.CreateRun();
 					xWPFRun2.FontFamily = "宋体";
 					xWPFRun2.FontSize = 9;
-					if (j < array.Length && array[j].Length != 0)
+					if (j < lines.Length && lines[j].Length != 0)
 					{
-						xWPFRun2.SetText(array[j]);
+						xWPFRun2.SetText(lines[j]);
 					}
 				}
 				if (ImageManager._instance.SubPic[0].Length > 0)
@@ -3270,9 +3270,9 @@ public class SecondPageManager : MonoBehaviour
 						if (ImageManager._instance.subTexture[0].width * 5000 > 4930000)
 						{
 							UnityEngine.Debug.LogError("太宽了");
-							float num = (float)ImageManager._instance.subTexture[0].width / 493f;
-							float num2 = (float)ImageManager._instance.subTexture[0].height / num;
-							xWPFRun3.AddPicture(byte2stream(ImageManager._instance.SubPic[0]), 5, "1.png", 4930000, (int)(num2 * 5000f));
+							float scale = (float)ImageManager._instance.subTexture[0].width / 493f;
+							float height = (float)ImageManager._instance.subTexture[0].height / scale;
+							xWPFRun3.AddPicture(byte2stream(ImageManager._instance.SubPic[0]), 5, "1.png", 4930000, (int)(height * 5000f));
 						}
 						else
 						{
@@ -3280,16 +3280,16 @@ public class SecondPageManager : MonoBehaviour
 						}
 					}
 				}
-				for (int k = ImageManager._instance.PicRealIndex[0]; k < array.Length; k++)
+				for (int k = ImageManager._instance.PicRealIndex[0]; k < lines.Length; k++)
 				{
 					NPOI.XWPF.UserModel.XWPFParagraph xWPFParagraph4 = xWPFDocument.CreateParagraph();
 					xWPFParagraph4.Alignment = NPOI.XWPF.UserModel.ParagraphAlignment.LEFT;
 					NPOI.XWPF.UserModel.XWPFRun xWPFRun4 = xWPFParagraph4.CreateRun();
 					xWPFRun4.FontFamily = "宋体";
 					xWPFRun4.FontSize = 9;
-					if (k < array.Length && array[k].Length != 0)
+					if (k < lines.Length && lines[k].Length != 0)
 					{
-						xWPFRun4.SetText(array[k]);
+						xWPFRun4.SetText(lines[k]);
 					}
 				}
 			}
@@ -3300,24 +3300,24 @@ public class SecondPageManager : MonoBehaviour
 				// and following picture entries on the same row index join the same run so they
 				// sit side by side. On a row change or a text entry, both counters step back one
 				// so the outer loop handles that entry.
-				int num3 = -1;
-				int num4 = -1;
+				int lineIndex = -1;
+				int pictureIndex = -1;
 				int l;
 				for (l = 0; l < ImageManager._instance.ImageDetail.Count; l++)
 				{
 					if (!(ImageManager._instance.ImageDetail[l] == "Pictures"))
 					{
-						num3++;
+						lineIndex++;
 						NPOI.XWPF.UserModel.XWPFParagraph xWPFParagraph5 = xWPFDocument.CreateParagraph();
 						xWPFParagraph5.Alignment = NPOI.XWPF.UserModel.ParagraphAlignment.LEFT;
 						NPOI.XWPF.UserModel.XWPFRun xWPFRun5 = xWPFParagraph5.CreateRun();
 						xWPFRun5.FontFamily = "宋体";
 						xWPFRun5.FontSize = 9;
-						if (num3 < array.Length)
+						if (lineIndex < lines.Length)
 						{
-							if (array[num3].Length != 0)
+							if (lines[lineIndex].Length != 0)
 							{
-								xWPFRun5.SetText(array[num3]);
+								xWPFRun5.SetText(lines[lineIndex]);
 							}
 						}
 						else
@@ -3326,19 +3326,19 @@ public class SecondPageManager : MonoBehaviour
 						}
 						continue;
 					}
-					num4++;
+					pictureIndex++;
 					NPOI.XWPF.UserModel.XWPFParagraph xWPFParagraph6 = xWPFDocument.CreateParagraph();
 					xWPFParagraph6.Alignment = NPOI.XWPF.UserModel.ParagraphAlignment.CENTER;
 					NPOI.XWPF.UserModel.XWPFRun xWPFRun6 = xWPFParagraph6.CreateRun();
-					if (picTexture[num4].width * 5000 > 4930000)
+					if (picTexture[pictureIndex].width * 5000 > 4930000)
 					{
-						float num5 = (float)picTexture[num4].width / 493f;
-						float num6 = (float)picTexture[num4].height / num5;
-						xWPFRun6.AddPicture(byte2stream(SubPicToSort[num4]), 5, "1.png", 4930000, (int)(num6 * 5000f));
+						float scale = (float)picTexture[pictureIndex].width / 493f;
+						float height = (float)picTexture[pictureIndex].height / scale;
+						xWPFRun6.AddPicture(byte2stream(SubPicToSort[pictureIndex]), 5, "1.png", 4930000, (int)(height * 5000f));
 					}
 					else
 					{
-						xWPFRun6.AddPicture(byte2stream(SubPicToSort[num4]), 5, "1.png", Mathf.Clamp(picTexture[num4].width * 5000, 0, 4930000), picTexture[num4].height * 5000);
+						xWPFRun6.AddPicture(byte2stream(SubPicToSort[pictureIndex]), 5, "1.png", Mathf.Clamp(picTexture[pictureIndex].width * 5000, 0, 4930000), picTexture[pictureIndex].height * 5000);
 					}
 					while (l < ImageManager._instance.ImageDetail.Count - 1)
 					{
@@ -3350,23 +3350,23 @@ public class SecondPageManager : MonoBehaviour
 							UnityEngine.Debug.Log("break");
 							break;
 						}
-						num4++;
-						if (picRealIndex_Y[num4 - 1] == picRealIndex_Y[num4])
+						pictureIndex++;
+						if (picRealIndex_Y[pictureIndex - 1] == picRealIndex_Y[pictureIndex])
 						{
-							if (picTexture[num4].width * 5000 > 4930000)
+							if (picTexture[pictureIndex].width * 5000 > 4930000)
 							{
-								float num7 = (float)picTexture[num4].width / 493f;
-								float num8 = (float)picTexture[num4].height / num7;
-								xWPFRun6.AddPicture(byte2stream(SubPicToSort[num4]), 5, "1.png", 4930000, (int)(num8 * 5000f));
+								float scale = (float)picTexture[pictureIndex].width / 493f;
+								float height = (float)picTexture[pictureIndex].height / scale;
+								xWPFRun6.AddPicture(byte2stream(SubPicToSort[pictureIndex]), 5, "1.png", 4930000, (int)(height * 5000f));
 							}
 							else
 							{
-								xWPFRun6.AddPicture(byte2stream(SubPicToSort[num4]), 5, "1.png", Mathf.Clamp(picTexture[num4].width * 5000, 0, 4930000), picTexture[num4].height * 5000);
+								xWPFRun6.AddPicture(byte2stream(SubPicToSort[pictureIndex]), 5, "1.png", Mathf.Clamp(picTexture[pictureIndex].width * 5000, 0, 4930000), picTexture[pictureIndex].height * 5000);
 							}
 						}
 						else
 						{
-							num4--;
+							pictureIndex--;
 							l--;
 							UnityEngine.Debug.Log("break");
 							break;
@@ -3378,20 +3378,20 @@ public class SecondPageManager : MonoBehaviour
 			// foreground window owning the message box.
 			if (DllScript.GetSaveFileName(Saveofn))
 			{
-				string[] array2 = Saveofn.file.Split(new string[1]
+				string[] fileParts = Saveofn.file.Split(new string[1]
 				{
 					"\0"
 				}, StringSplitOptions.RemoveEmptyEntries);
-				int startIndex = array2[0].IndexOf("\\");
-				SavePath = array2[0].Insert(startIndex, "/");
+				int startIndex = fileParts[0].IndexOf("\\");
+				SavePath = fileParts[0].Insert(startIndex, "/");
 				SavePath = SavePath.Replace("\\", "/");
 				FileInfo fileInfo = new FileInfo(SavePath);
 				IntPtr foregroundWindow = DllScript.GetForegroundWindow();
 				if (fileInfo.Exists)
 				{
-					int num9 = DllScript.MessageBox(foregroundWindow, SavePath.Substring(SavePath.LastIndexOf("/") + 1) + " 已存在， \n确认要覆盖文件吗", "确认导出为", 1);
-					UnityEngine.Debug.Log(num9);
-					if (num9 == 1)
+					int answer = DllScript.MessageBox(foregroundWindow, SavePath.Substring(SavePath.LastIndexOf("/") + 1) + " 已存在， \n确认要覆盖文件吗", "确认导出为", 1);
+					UnityEngine.Debug.Log(answer);
+					if (answer == 1)
 					{
 						FileStream fileStream = new FileStream(SavePath, FileMode.Create);
 						xWPFDocument.Write(fileStream);
@@ -3401,9 +3401,9 @@ public class SecondPageManager : MonoBehaviour
 				}
 				else
 				{
-					FileStream fileStream2 = new FileStream(SavePath, FileMode.Create);
-					xWPFDocument.Write(fileStream2);
-					fileStream2.Close();
+					FileStream fileStream = new FileStream(SavePath, FileMode.Create);
+					xWPFDocument.Write(fileStream);
+					fileStream.Close();
 					Invoke("AfterPutOut", 1.5f);
 				}
 			}
