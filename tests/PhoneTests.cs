@@ -97,9 +97,8 @@ public class PhoneTests : IClassFixture<ServerFixture>
             h.Do("click Panel/MainPage/Tools/Find");
             h.Do("click Panel/MainPage/search/searchPanel/close");
             h.Do("click Panel/MainPage/Tools/PutOut");
-            Assert.True(h.Until(() => server.Printed.Contains("point: ExportFile"), 10));
-            Assert.Contains("point: LeftRotate", server.Printed);
-            Assert.Contains("point: SearchAndReplace", server.Printed);
+            // Each event is its own request, so they may arrive in any order.
+            Assert.True(h.Until(() => server.Printed.Contains("point: ExportFile") && server.Printed.Contains("point: LeftRotate") && server.Printed.Contains("point: SearchAndReplace"), 10), server.Printed);
         }
     }
 }
