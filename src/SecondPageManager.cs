@@ -1647,7 +1647,7 @@ public class SecondPageManager : MonoBehaviour
 			IsOpen = false;
 			float x = OpenBack.GetComponent<RectTransform>().rect.size.x;
 			float y = OpenBack.GetComponent<RectTransform>().rect.size.y;
-			float widthCount = float.Parse(Math.Floor((double)(x / 130f)).ToString());
+			float widthCount = float.Parse(Math.Floor((double)(x / FirstPageManager._instance.imageItemWidth)).ToString());
 			int rowCount = (int)Math.Floor((double)((float)content.childCount / widthCount)) + 1;
 			float contentheight = rowCount * 197;
 			content.parent.parent.parent.GetComponent<RectTransform>().SetInsetAndSizeFromParentEdge(RectTransform.Edge.Left, 0f, x);
@@ -3497,9 +3497,9 @@ public class SecondPageManager : MonoBehaviour
 	/// </summary>
 	public void OpenEnter()
 	{
-		ScrollRect component = LeftPanel.transform.Find("Scroll View").GetComponent<ScrollRect>();
-		component.horizontal = true;
-		component.vertical = false;
+		ScrollRect scrollRect = LeftPanel.transform.Find("Scroll View").GetComponent<ScrollRect>();
+		scrollRect.horizontal = true;
+		scrollRect.vertical = false;
 		delect_allSelect.gameObject.SetActive(value: true);
 		Deselect.gameObject.SetActive(value: false);
 		deleteCloseBtn.gameObject.transform.parent.parent.gameObject.SetActive(value: false);
@@ -3508,11 +3508,11 @@ public class SecondPageManager : MonoBehaviour
 		float x = drawToast.GetComponent<RectTransform>().rect.size.x;
 		float y = drawToast.GetComponent<RectTransform>().rect.size.y;
 		int childCount = content.childCount;
-		float num = childCount * 130;
+		float contentWidth = childCount * FirstPageManager._instance.imageItemWidth;
 		content.parent.parent.parent.GetComponent<RectTransform>().SetInsetAndSizeFromParentEdge(RectTransform.Edge.Left, 0f, x);
 		content.parent.parent.parent.GetComponent<RectTransform>().SetInsetAndSizeFromParentEdge(RectTransform.Edge.Bottom, 0f, y);
 		content.GetComponent<RectTransform>().SetInsetAndSizeFromParentEdge(RectTransform.Edge.Top, 0f, y);
-		content.GetComponent<RectTransform>().SetInsetAndSizeFromParentEdge(RectTransform.Edge.Left, 0f, num);
+		content.GetComponent<RectTransform>().SetInsetAndSizeFromParentEdge(RectTransform.Edge.Left, 0f, contentWidth);
 		LeftPanel.transform.Find("PagePanel").GetComponent<Image>().gameObject.SetActive(value: true);
 		LeftPanel.transform.Find("PagePanel/pagePanel/fileName").GetComponent<Text>().gameObject.SetActive(value: true);
 		OpenPanel.SetActive(value: false);
@@ -3532,7 +3532,7 @@ public class SecondPageManager : MonoBehaviour
 		float width = drawToast.GetComponent<RectTransform>().rect.size.x;
 		float height = drawToast.GetComponent<RectTransform>().rect.size.y;
 		int count = content.childCount;
-		float Contentwidth = count * 130;
+		float Contentwidth = count * FirstPageManager._instance.imageItemWidth;
 		content.parent.parent.parent.GetComponent<RectTransform>().SetInsetAndSizeFromParentEdge(RectTransform.Edge.Left, 0f, width);
 		content.parent.parent.parent.GetComponent<RectTransform>().SetInsetAndSizeFromParentEdge(RectTransform.Edge.Bottom, 0f, height);
 		content.GetComponent<RectTransform>().SetInsetAndSizeFromParentEdge(RectTransform.Edge.Top, 0f, height);
@@ -3551,7 +3551,7 @@ public class SecondPageManager : MonoBehaviour
 		UnityEngine.Debug.Log("-----------------------------------------------");
 		float width = OpenBack.GetComponent<RectTransform>().rect.size.x;
 		float height = OpenBack.GetComponent<RectTransform>().rect.size.y;
-		float WidthCount = float.Parse(Math.Floor((double)(width / 130f)).ToString());
+		float WidthCount = float.Parse(Math.Floor((double)(width / FirstPageManager._instance.imageItemWidth)).ToString());
 		int count = (int)Math.Floor((double)((float)content.childCount / WidthCount)) + 1;
 		float Contentheight = count * 197;
 		content.parent.parent.parent.GetComponent<RectTransform>().SetInsetAndSizeFromParentEdge(RectTransform.Edge.Left, 0f, width);
@@ -3566,9 +3566,9 @@ public class SecondPageManager : MonoBehaviour
 	/// </summary>
 	public void OpenClose()
 	{
-		ScrollRect component = LeftPanel.transform.Find("Scroll View").GetComponent<ScrollRect>();
-		component.horizontal = true;
-		component.vertical = false;
+		ScrollRect scrollRect = LeftPanel.transform.Find("Scroll View").GetComponent<ScrollRect>();
+		scrollRect.horizontal = true;
+		scrollRect.vertical = false;
 		delect_allSelect.transform.Find("Image").GetComponent<Image>().gameObject.SetActive(value: false);
 		deleteCloseBtn.gameObject.transform.parent.parent.gameObject.SetActive(value: false);
 		OpenBack.gameObject.SetActive(value: false);
@@ -3576,11 +3576,11 @@ public class SecondPageManager : MonoBehaviour
 		float x = drawToast.GetComponent<RectTransform>().rect.size.x;
 		float y = drawToast.GetComponent<RectTransform>().rect.size.y;
 		int childCount = content.childCount;
-		float num = childCount * 197;
+		float contentWidth = childCount * 197;
 		content.parent.parent.parent.GetComponent<RectTransform>().SetInsetAndSizeFromParentEdge(RectTransform.Edge.Left, 0f, x);
 		content.parent.parent.parent.GetComponent<RectTransform>().SetInsetAndSizeFromParentEdge(RectTransform.Edge.Bottom, 0f, y);
 		content.GetComponent<RectTransform>().SetInsetAndSizeFromParentEdge(RectTransform.Edge.Top, 0f, x);
-		content.GetComponent<RectTransform>().SetInsetAndSizeFromParentEdge(RectTransform.Edge.Left, 0f, num);
+		content.GetComponent<RectTransform>().SetInsetAndSizeFromParentEdge(RectTransform.Edge.Left, 0f, contentWidth);
 		LeftPanel.transform.Find("PagePanel").GetComponent<Image>().gameObject.SetActive(value: true);
 		LeftPanel.transform.Find("PagePanel/pagePanel/fileName").GetComponent<Text>().gameObject.SetActive(value: true);
 	}
